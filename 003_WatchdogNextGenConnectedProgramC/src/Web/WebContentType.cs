@@ -1,0 +1,12 @@
+namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Web
+{
+    /// <summary>
+    /// Chooses which headers SetupContentType sets on the client.
+    /// </summary>
+    public enum WebContentType
+    {
+        Default,
+        Json,
+        Deflate
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.ServiceProcess;
+
+namespace Watchdog.NextGenConnectedProgram.ServerComponent.Host
+{
+    static class Program
+    {
+        static void Main(string[] args)
+        {
+            // UserInteractive is true when launched from a desktop or console, and false under the
+            // service control manager.
+            if (Environment.UserInteractive)
+            {
+                Service m_Service = new Service();
+                m_Service.RunAsConsole(args);
+            }
+            else
+            {
+                ServiceBase[] ServicesToRun;
+                ServicesToRun = new ServiceBase[] { new Service() };
+                ServiceBase.Run(ServicesToRun);
+            }
+        }
+    }
+}
