@@ -71,19 +71,19 @@ namespace Renvenor.Database
                 responsibleServer.ApplicationServerUri,
                 typeof(ObjectCreatedEventArgs),
                 new[] { typeof(TEntity).FullName },
-                ObjectCreated);
+                OnObjectCreated);
 
             ClientServerConnection.Instance.RegisterTypeClientCallback(
                 responsibleServer.ApplicationServerUri,
                 typeof(ObjectChangedEventArgs),
                 new[] { typeof(TEntity).FullName },
-                ObjectChanged);
+                OnObjectChanged);
 
             ClientServerConnection.Instance.RegisterTypeClientCallback(
                 responsibleServer.ApplicationServerUri,
                 typeof(ObjectDeletedEventArgs),
                 new[] { typeof(TEntity).FullName },
-                ObjectDeleted);
+                OnObjectDeleted);
 
             ClientServerConnection.Instance.RegisterTypeClientCallback(
                 responsibleServer.ApplicationServerUri,
@@ -513,7 +513,7 @@ namespace Renvenor.Database
                     // check if contains
                     if (entityCollection != null)
                     {
-                        int i = 0;
+                        int i = arrayIndex;
                         entityCollection.ForEach(
                             e =>
                             {
@@ -864,7 +864,7 @@ namespace Renvenor.Database
                     if (!isCachingEnabled || islastDisconnected)
                     {
                         islastDisconnected = false;
-                        return this.GetPagedCollectionFromDatabase(1, count);
+                        return this.GetPagedCollectionFromDatabase(count, 1);
                     }
 
                     if (entityCollection != null)
@@ -969,11 +969,11 @@ namespace Renvenor.Database
 
                     #endregion
                 }
-                else
-                {
-                    islastDisconnected = true;
-                    throw new DbDataSetException(new ServerResult { Exception = new Exception("No database connection.") });
-                }
+            }
+            else
+            {
+                islastDisconnected = true;
+                throw new DbDataSetException(new ServerResult { Exception = new Exception("No database connection.") });
             }
         }
 

@@ -21,7 +21,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects.Extensions
                     {
                         if (writeFullEndElement == true)
                         {
-                            XmlTextWriterFull writer = new XmlTextWriterFull(sww, Encoding.UTF8, writeFullEndElement);
+                            XmlTextWriterFull writer = new XmlTextWriterFull(sww, new UTF8Encoding(false), writeFullEndElement);
 
                             if (removeNamespaces == false)
                             {

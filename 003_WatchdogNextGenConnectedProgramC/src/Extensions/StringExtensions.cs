@@ -48,7 +48,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Extensions
                         {
                             // The flag goes into the writer's removeNamespaces parameter, so full
                             // end elements also strip namespaces on element names.
-                            XmlTextWriterFull XtwFull = new XmlTextWriterFull(memStream, Encoding.UTF8, writeFullEndElement);
+                            XmlTextWriterFull XtwFull = new XmlTextWriterFull(memStream, new UTF8Encoding(false), writeFullEndElement);
 
                             if (!removeNamespaces)
                             {

@@ -1,6 +1,5 @@
 namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 {
-    using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Common;
     using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Web;
     using System;
 

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Extensions;
 using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.JSON.Preset;
-using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.JSON.Video;
 
 namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 {

@@ -13,12 +13,9 @@ using System.Linq;
 using System.Web;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Watchdog.NextGenConnectedProgram.Common.Database;
 using Watchdog.NextGenConnectedProgram.Common.Objects;
-using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.JSON.CameraList;
 using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.JSON.Preset;
 using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service;
-using Watchdog.NextGenConnectedProgram.Common.UI.DatabaseStructures;
 using Watchdog.NextGenConnectedProgram.VideoClientComponent.Client;
 using Watchdog.NextGenConnectedProgram.VideoClientComponent.Client.Dialogs;
 

@@ -1,4 +1,5 @@
 using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service;
+using Watchdog.NextGenConnectedProgram.Common.Soap.Objects;
 using Watchdog.NextGenConnectedProgram.Common.Objects;
 using SoftwareHouse.CrossFire.Client.VideoClientComponents;
 using System;

@@ -1,0 +1,132 @@
+// Stand-in for the absent host framework: the video server and video camera edit controls the
+// plug-in's editors derive from. They create the controls the editors use, laid out plainly.
+using System.Drawing;
+using System.Windows.Forms;
+using SoftwareHouse.CrossFire.Client.ClientComponentsFramework.ControlLibrary;
+using SoftwareHouse.CrossFire.Common.DataServiceLayer;
+
+namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
+{
+    internal static class Placement
+    {
+        internal static T Place<T>(Control parent, T control, string text, int x, int y, int width = 120) where T : Control
+        {
+            control.Text = text;
+            control.Location = new Point(x, y);
+            control.Width = width;
+            parent.Controls.Add(control);
+            return control;
+        }
+
+        internal static NumericUpDown Number(Control parent, int x, int y, int maximum)
+        {
+            return Place(parent, new NumericUpDown { Maximum = maximum }, null, x, y, 80);
+        }
+    }
+
+    public class VideoServerEditControl : UserControl
+    {
+        protected ErrorProvider videoServerErrorProvider = new ErrorProvider();
+        protected BindingSource videoServerBindingSource = new BindingSource();
+        protected HelpProvider videoServerHelpProvider = new HelpProvider();
+        protected TabControl videoServerTabControl = new TabControl { Dock = DockStyle.Fill };
+        protected TabPage generalTabPage = new TabPage("General");
+        protected GroupBox groupBox1, groupBox2, groupBox4;
+        protected NumericUpDown pollPeriodNumUpDn, commFailDelayNumUpDn, remotePortNUpdn, livePortNUpdn, alarmPortNUpdn, ssNumericUpDown, mmNumericUpDown, hhNumericUpDown;
+        protected Label alarmPortLbl, remotePortLbl, livePortLbl, ipAddressLbl, domainLbl, userNameLbl, passwordLbl, label10, protocolLabel;
+        protected ToolStripPanel leftToolStripPanel = new ToolStripPanel(), rightToolStripPanel = new ToolStripPanel(), bottomToolStripPanel = new ToolStripPanel();
+        protected Button importCameraBtn, connectServerBtn;
+        protected CheckBox onlineCheckBox;
+        protected TextBox IPAddress, domainTxtBox, userNameTxtBox, passwordTxtBox, reenterPasswordTextBox;
+        protected SelectionControl timeZoneSelectionControl = new SelectionControl();
+
+        public VideoServerEditControl()
+        {
+            Controls.Add(videoServerTabControl);
+            videoServerTabControl.TabPages.Add(generalTabPage);
+            protocolLabel = Placement.Place(generalTabPage, new Label(), "Protocol", 15, 12);
+            onlineCheckBox = Placement.Place(generalTabPage, new CheckBox { Enabled = false }, "Online", 150, 8);
+            connectServerBtn = Placement.Place(generalTabPage, new Button(), "Connect", 260, 8, 100);
+            importCameraBtn = Placement.Place(generalTabPage, new Button(), "Import Cameras", 370, 8, 110);
+
+            groupBox2 = Placement.Place(generalTabPage, new GroupBox { Height = 201 }, "Connection", 15, 40, 620);
+            ipAddressLbl = Placement.Place(groupBox2, new Label(), "IP Address:", 6, 22);
+            IPAddress = Placement.Place(groupBox2, new TextBox(), null, 130, 19, 200);
+            userNameLbl = Placement.Place(groupBox2, new Label(), "User Name:", 6, 48);
+            userNameTxtBox = Placement.Place(groupBox2, new TextBox(), null, 130, 45, 200);
+            passwordLbl = Placement.Place(groupBox2, new Label(), "Password:", 6, 74);
+            passwordTxtBox = Placement.Place(groupBox2, new TextBox { UseSystemPasswordChar = true }, null, 130, 71, 200);
+            label10 = Placement.Place(groupBox2, new Label(), "Confirm Password:", 6, 100);
+            reenterPasswordTextBox = Placement.Place(groupBox2, new TextBox { UseSystemPasswordChar = true }, null, 130, 97, 200);
+            domainLbl = Placement.Place(groupBox2, new Label(), "Domain:", 6, 126);
+            domainTxtBox = Placement.Place(groupBox2, new TextBox(), null, 130, 123, 200);
+            remotePortLbl = Placement.Place(groupBox2, new Label(), "Remote Port:", 360, 22);
+            remotePortNUpdn = Placement.Number(groupBox2, 480, 19, 65535);
+            livePortLbl = Placement.Place(groupBox2, new Label(), "Live Port:", 360, 48);
+            livePortNUpdn = Placement.Number(groupBox2, 480, 45, 65535);
+            alarmPortLbl = Placement.Place(groupBox2, new Label(), "Alarm Port:", 360, 74);
+            alarmPortNUpdn = Placement.Number(groupBox2, 480, 71, 65535);
+
+            groupBox1 = Placement.Place(generalTabPage, new GroupBox { Height = 50 }, "Polling", 15, 245, 620);
+            Placement.Place(groupBox1, new Label(), "Poll Period (s):", 6, 20, 90);
+            pollPeriodNumUpDn = Placement.Number(groupBox1, 100, 17, 3600);
+            Placement.Place(groupBox1, new Label(), "Comm Fail Delay (s):", 200, 20, 110);
+            commFailDelayNumUpDn = Placement.Number(groupBox1, 315, 17, 3600);
+            Placement.Place(groupBox1, timeZoneSelectionControl, null, 410, 15, 200);
+
+            groupBox4 = Placement.Place(generalTabPage, new GroupBox { Height = 50 }, "Time Sync", 15, 300, 620);
+            hhNumericUpDown = Placement.Number(groupBox4, 6, 17, 23);
+            mmNumericUpDown = Placement.Number(groupBox4, 96, 17, 59);
+            ssNumericUpDown = Placement.Number(groupBox4, 186, 17, 59);
+        }
+
+        /// <summary>
+        /// The object being edited; the host sets it before the control loads.
+        /// </summary>
+        public DataServiceObject DataObject { get; set; }
+
+        protected virtual bool IsUnitPresent()
+        {
+            return false;
+        }
+
+        public virtual void Saving(object sender, SoftwareHouse.CrossFire.Client.Core.SaveObjectEventArgs args)
+        {
+        }
+
+        public virtual void Saved(object sender, SoftwareHouse.CrossFire.Client.Core.SaveObjectEventArgs args)
+        {
+        }
+
+        protected virtual System.Collections.Generic.IList<SharedVideoCamera> GetAllCameras()
+        {
+            return new System.Collections.Generic.List<SharedVideoCamera>();
+        }
+    }
+
+    public class VideoCameraEditControl : UserControl
+    {
+        protected ErrorProvider videoCameraErrorProvider = new ErrorProvider();
+        protected HelpProvider videoCameraHelpProvider = new HelpProvider();
+        protected TabControl videoCameraTabControl = new TabControl { Dock = DockStyle.Fill };
+        protected TabPage generalTabPage = new TabPage("General");
+        protected NumericUpDown numberNUpDn;
+        protected Label numberLbl, cameraTypeLbl;
+        protected ComboBox cameraTypeCboBox;
+
+        public VideoCameraEditControl()
+        {
+            Controls.Add(videoCameraTabControl);
+            videoCameraTabControl.TabPages.Add(generalTabPage);
+            cameraTypeLbl = Placement.Place(generalTabPage, new Label(), "Camera Type:", 6, 18);
+            cameraTypeCboBox = Placement.Place(generalTabPage, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }, null, 203, 14);
+            numberLbl = Placement.Place(generalTabPage, new Label(), "Number:", 9, 48);
+            numberNUpDn = Placement.Number(generalTabPage, 203, 41, int.MaxValue);
+        }
+
+        /// <summary>
+        /// The camera being edited; the host sets it before the control loads.
+        /// </summary>
+        public DataServiceObject DataObject { get; set; }
+    }
+}
