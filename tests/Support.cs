@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using SoftwareHouse.CrossFire.Common.ClientInterfaceLayer;
 using Watchdog.NextGenConnectedProgram.Common.Objects;
 using Xunit;
@@ -9,6 +11,41 @@ using Xunit;
 
 namespace Watchdog.Tests
 {
+    /// <summary>
+    /// The replacement VMS on a free loopback port, serving the shipped cameras file.
+    /// </summary>
+    public sealed class VmsFixture : IDisposable
+    {
+        public const string ServerId = "{11111111-1111-1111-1111-111111111111}";
+        public const string PtzCamera = "{2b1c4d5e-0000-4000-8000-000000000004}";
+        public const string RecordingCamera = "{f293c25e-6acd-e6d1-7d8c-e79f28f39e72}";
+        public const string OfflineCamera = "{2b1c4d5e-0000-4000-8000-000000000005}";
+
+        public VmsFixture()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Server = new VmsServer.VmsHttpServer(Port, "admin", "admin", ServerId, VmsServer.Camera.Load("cameras.txt"));
+            Server.Start();
+        }
+
+        public int Port { get; private set; }
+
+        public VmsServer.VmsHttpServer Server { get; private set; }
+
+        public Uri Url
+        {
+            get { return new Uri("http://127.0.0.1:" + Port); }
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+
     /// <summary>
     /// Puts objects in the stand-in host's store the way the host's editors would save them.
     /// </summary>

@@ -1,0 +1,78 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Watchdog.NextGenConnectedProgram.Common.Objects;
+using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service;
+using Xunit;
+
+namespace Watchdog.Tests
+{
+    public class NotificationTests
+    {
+        static string HostOf(WatchdogService service)
+        {
+            return ((Uri)typeof(WatchdogService).GetField("hostUrl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service)).AbsoluteUri;
+        }
+
+        [Fact]
+        public async Task SendAndSendAsync_HandTheActionAServiceForTheUrlsSchemeAndHost()
+        {
+            string host = null;
+            var asyncHost = new TaskCompletionSource<string>();
+
+            NotificationManager.SendNotificationMessage("http://Camera.Example:8080/notify?x=1", s =>
+            {
+                host = HostOf(s);
+                return null;
+            });
+            NotificationManager.SendAsyncNotificationMessage("https://camera.example:8443/notify", s =>
+            {
+                asyncHost.SetResult(HostOf(s));
+                return null;
+            });
+
+            Assert.Equal("http://camera.example/", host);
+            Assert.Same(asyncHost.Task, await Task.WhenAny(asyncHost.Task, Task.Delay(5000)));
+            Assert.Equal("https://camera.example/", await asyncHost.Task);
+        }
+
+        [Fact]
+        public void InvalidUrl_ThrowsToTheCaller()
+        {
+            Func<WatchdogService, HttpWebResponse> action = s => null;
+
+            Assert.Throws<UriFormatException>(() => NotificationManager.SendNotificationMessage("no scheme here", action));
+            Assert.Throws<UriFormatException>(() => NotificationManager.SendAsyncNotificationMessage("no scheme here", action));
+        }
+
+        [Fact]
+        public void ExceptionInTheAction_IsLoggedNotThrown()
+        {
+            var output = new StringWriter();
+            var original = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(output));
+            try
+            {
+                NotificationManager.SendNotificationMessage("http://camera.example", s => throw new InvalidOperationException("sync boom"));
+                NotificationManager.SendAsyncNotificationMessage("http://camera.example", s => throw new InvalidOperationException("async boom"));
+
+                var watch = Stopwatch.StartNew();
+                while (!output.ToString().Contains("async boom") && watch.ElapsedMilliseconds < 5000)
+                {
+                    Thread.Sleep(20);
+                }
+            }
+            finally
+            {
+                Console.SetOut(original);
+            }
+
+            Assert.Contains("Error: System.InvalidOperationException: sync boom", output.ToString());
+            Assert.Contains("Error: System.InvalidOperationException: async boom", output.ToString());
+        }
+    }
+}
