@@ -20,6 +20,7 @@ namespace SoftwareHouse.CrossFire.Common.ClientInterfaceLayer
         private readonly object storeLock = new object();
         private readonly Dictionary<Type, SortedDictionary<int, Dictionary<string, object>>> tables = new Dictionary<Type, SortedDictionary<int, Dictionary<string, object>>>();
         private readonly Dictionary<ObjectKey, int> versions = new Dictionary<ObjectKey, int>();
+        private readonly Dictionary<Type, int> lastIds = new Dictionary<Type, int>();
         private readonly List<Tuple<Type, string[], EventHandler>> callbacks = new List<Tuple<Type, string[], EventHandler>>();
 
         public static ClientServerConnection Instance { get; } = new ClientServerConnection();
@@ -84,8 +85,8 @@ namespace SoftwareHouse.CrossFire.Common.ClientInterfaceLayer
         }
 
         /// <summary>
-        /// Validates and saves the object. A new one gets the next ObjectID of its class and its
-        /// ObjectKey; the key is the OperationResult.
+        /// Validates and saves the object. A new one gets the next ObjectID of its class (an ID is
+        /// never given twice) and its ObjectKey; the key is the OperationResult.
         /// </summary>
         public ServerResult PersistObject(IDataServiceObject dataServiceObject, object currentOperator)
         {
@@ -98,7 +99,9 @@ namespace SoftwareHouse.CrossFire.Common.ClientInterfaceLayer
                 created = item.ObjectKey == null;
                 if (created)
                 {
-                    int objectId = table.Count == 0 ? 1 : table.Keys.Max() + 1;
+                    int objectId;
+                    lastIds.TryGetValue(item.GetType(), out objectId);
+                    lastIds[item.GetType()] = ++objectId;
                     item["ObjectID"] = objectId;
                     item.ObjectKey = new ObjectKey(item.GetType(), objectId);
                     item.State = ObjectState.Existing;
