@@ -94,10 +94,22 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
     /// </summary>
     public abstract class ClientComponentBase
     {
+        private const string Framework = "SoftwareHouse.CrossFire.Client.ClientComponentsFramework.";
+
+        /// <summary>
+        /// Executor name to the verb the host shows for it.
+        /// </summary>
         public Dictionary<string, string> Executors { get; } = new Dictionary<string, string>();
 
         public virtual void RegisterExecutors()
         {
+            Executors[Framework + "NewExecutor"] = "New";
+            Executors[Framework + "NewFromTemplateExecutor"] = "New from Template";
+            Executors[Framework + "EditExecutor"] = "Edit";
+            Executors[Framework + "ViewExecutor"] = "View";
+            Executors[Framework + "PopupViewExecutor"] = "Popup View";
+            Executors[Framework + "ViewCurrentTabExecutor"] = "View in Current Tab";
+            Executors[Framework + "DeleteExecutor"] = "Delete";
         }
     }
 

@@ -1,7 +1,12 @@
 // Stand-in for the absent host framework: the video server and video camera edit controls the
-// plug-in's editors derive from. They create the controls the editors use, laid out plainly.
+// plug-in's editors derive from. They create the controls the editors use, laid out plainly, bind
+// them to the edited object and call the editors' overrides the way the host does.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
+using SoftwareHouse.CrossFire.Common.Core;
 using SoftwareHouse.CrossFire.Client.ClientComponentsFramework.ControlLibrary;
 using SoftwareHouse.CrossFire.Common.DataServiceLayer;
 
@@ -39,6 +44,8 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
         protected CheckBox onlineCheckBox;
         protected TextBox IPAddress, domainTxtBox, userNameTxtBox, passwordTxtBox, reenterPasswordTextBox;
         protected SelectionControl timeZoneSelectionControl = new SelectionControl();
+        private readonly TabPage camerasTabPage = new TabPage("Cameras");
+        private readonly ListView camerasListView = new ListView { Dock = DockStyle.Fill, View = View.Details };
 
         public VideoServerEditControl()
         {
@@ -78,6 +85,62 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
             hhNumericUpDown = Placement.Number(groupBox4, 6, 17, 23);
             mmNumericUpDown = Placement.Number(groupBox4, 96, 17, 59);
             ssNumericUpDown = Placement.Number(groupBox4, 186, 17, 59);
+
+            videoServerTabControl.TabPages.Add(camerasTabPage);
+            camerasTabPage.Controls.Add(camerasListView);
+            camerasListView.Columns.Add("Name", 300);
+            camerasListView.Columns.Add("Number", 80);
+            camerasListView.Columns.Add("Type", 80);
+            // Registered here, so it runs before the Click handlers of derived editors.
+            connectServerBtn.Click += (sender, e) => IsUnitPresent();
+            importCameraBtn.Click += ImportCameraBtn_Click;
+        }
+
+        /// <summary>
+        /// The cameras of the last import, which the host saves with the server.
+        /// </summary>
+        public IList<SharedVideoCamera> ImportedCameras { get; private set; } = new List<SharedVideoCamera>();
+
+        /// <summary>
+        /// Binds the fields to the object before the Load event reaches derived editors.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            Bind(IPAddress, "Text", "IPAddress");
+            Bind(userNameTxtBox, "Text", "UserID");
+            Bind(passwordTxtBox, "Text", "DecodedPassword");
+            Bind(reenterPasswordTextBox, "Text", "DecodedPassword");
+            Bind(remotePortNUpdn, "Value", "RemotePort");
+            Bind(livePortNUpdn, "Value", "LivePort");
+            Bind(alarmPortNUpdn, "Value", "AlarmPort");
+            Bind(pollPeriodNumUpDn, "Value", "PollPeriod");
+            Bind(onlineCheckBox, "Checked", "Online");
+            base.OnLoad(e);
+        }
+
+        private void Bind(Control control, string controlProperty, string objectProperty)
+        {
+            control.DataBindings.Add(controlProperty, DataObject, objectProperty, true, DataSourceUpdateMode.OnPropertyChanged);
+        }
+
+        private void ImportCameraBtn_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                if (IsUnitPresent())
+                {
+                    ImportedCameras = GetAllCameras();
+                    camerasListView.Items.Clear();
+                    foreach (SharedVideoCamera camera in ImportedCameras)
+                    {
+                        camerasListView.Items.Add(new ListViewItem(new[] { camera.Name, camera.Number.ToString(), camera.VideoCameraType.ToString() }));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorLogger.WriteToDefaultLog(ex.ToString(), EventLogEntryType.Error);
+            }
         }
 
         /// <summary>
@@ -98,9 +161,9 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
         {
         }
 
-        protected virtual System.Collections.Generic.IList<SharedVideoCamera> GetAllCameras()
+        protected virtual IList<SharedVideoCamera> GetAllCameras()
         {
-            return new System.Collections.Generic.List<SharedVideoCamera>();
+            return new List<SharedVideoCamera>();
         }
     }
 

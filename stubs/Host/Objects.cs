@@ -72,6 +72,7 @@ namespace SoftwareHouse.CrossFire.Common.VideoObjects
         public string DecodedPassword { get { return (string)this["DecodedPassword"]; } set { this["DecodedPassword"] = value; } }
         public int RemotePort { get { return (int)(this["RemotePort"] ?? 0); } set { this["RemotePort"] = value; } }
         public int LivePort { get { return (int)(this["LivePort"] ?? 0); } set { this["LivePort"] = value; } }
+        public int AlarmPort { get { return (int)(this["AlarmPort"] ?? 0); } set { this["AlarmPort"] = value; } }
         public int PollPeriod { get { return (int)(this["PollPeriod"] ?? 30); } set { this["PollPeriod"] = value; } }
         public bool Online { get { return (bool)(this["Online"] ?? false); } set { this["Online"] = value; } }
         public bool Commloss { get { return (bool)(this["Commloss"] ?? false); } set { this["Commloss"] = value; } }
@@ -87,6 +88,7 @@ namespace SoftwareHouse.CrossFire.Common.VideoObjects
         public int ServerID { get { return (int)(this["ServerID"] ?? 0); } set { this["ServerID"] = value; } }
         public int Number { get { return (int)(this["Number"] ?? 0); } set { this["Number"] = value; } }
         public int ParentObjectID { get { return (int)(this["ParentObjectID"] ?? 0); } set { this["ParentObjectID"] = value; } }
+        public VideoCameraType VideoCameraType { get { return (VideoCameraType)(this["VideoCameraType"] ?? VideoCameraType.Fixed); } set { this["VideoCameraType"] = value; } }
         public bool Recording { get { return Flag("Recording"); } set { this["Recording"] = value; } }
         public virtual bool Enabled { get { return Flag("Enabled"); } set { this["Enabled"] = value; } }
         public virtual bool Videoloss { get { return Flag("Videoloss"); } set { this["Videoloss"] = value; } }
