@@ -22,6 +22,7 @@ namespace Example
 
         private static readonly WatchdogHardrwareExtender extender = new WatchdogHardrwareExtender();
         private static readonly VideoServerClientComponent serverComponent = new VideoServerClientComponent();
+        private static readonly VideoCameraClientComponent cameraComponent = new VideoCameraClientComponent();
         private static readonly TreeView tree = new TreeView { Dock = DockStyle.Fill };
         private static readonly FlowLayoutPanel verbs = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36 };
         private static string[] vms;
@@ -37,6 +38,7 @@ namespace Example
             vms = args;
             ClientServerConnection.Instance.ConnectToServer();
             serverComponent.RegisterExecutors();
+            cameraComponent.RegisterExecutors();
             tree.ImageList = extender.ClassFoldersImageList;
             tree.AfterSelect += (sender, e) => ShowVerbs(e.Node.Tag);
             var main = new Form { Text = "Example host", Width = 640, Height = 500 };
@@ -99,6 +101,26 @@ namespace Example
             {
                 Verb("Edit", () => EditServer((VideoServerObject)selected));
             }
+            if (selected is VideoCameraObject)
+            {
+                var camera = (VideoCameraObject)selected;
+                if (cameraComponent.Executors.ContainsKey(Framework + "EditExecutor"))
+                {
+                    Verb("Edit", () => EditCamera(camera));
+                }
+                if (cameraComponent.Executors.ContainsKey(Framework + "ViewExecutor"))
+                {
+                    Verb("View", () => ViewCamera(camera));
+                }
+                if (cameraComponent.Executors.ContainsKey(Framework + "DeleteExecutor"))
+                {
+                    Verb("Delete", () =>
+                    {
+                        ClientServerConnection.Instance.DeleteObject(camera.ObjectKey);
+                        FillTree();
+                    });
+                }
+            }
             Verb("Bookmark action", () => EditAction(true));
             Verb("Generic event action", () => EditAction(false));
         }
@@ -141,6 +163,24 @@ namespace Example
             editor.ImportedCameras.Clear();
             editor.Saved(editor, new SavedObjectEventArgs((ObjectKey)result.OperationResult));
             FillTree();
+        }
+
+        private static void EditCamera(VideoCameraObject camera)
+        {
+            var editor = (VideoCameraEditControl)cameraComponent.ClientComponentEditUI;
+            editor.DataObject = camera;
+            Show(editor, "Save", () =>
+            {
+                ClientServerConnection.Instance.PersistObject(camera, null);
+                FillTree();
+            });
+        }
+
+        private static void ViewCamera(VideoCameraObject camera)
+        {
+            var viewer = (VideoCameraViewControl)cameraComponent.ClientComponentViewUI;
+            viewer.DataObject = camera;
+            Show(viewer, null, null);
         }
 
         private static void EditAction(bool bookmark)

@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using SoftwareHouse.CrossFire.Common.Core;
+using SoftwareHouse.CrossFire.Common.VideoObjectDefinitions;
 using SoftwareHouse.CrossFire.Client.ClientComponentsFramework.ControlLibrary;
 using SoftwareHouse.CrossFire.Common.DataServiceLayer;
 
@@ -185,6 +186,17 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
             cameraTypeCboBox = Placement.Place(generalTabPage, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }, null, 203, 14);
             numberLbl = Placement.Place(generalTabPage, new Label(), "Number:", 9, 48);
             numberNUpDn = Placement.Number(generalTabPage, 203, 41, int.MaxValue);
+            cameraTypeCboBox.Items.AddRange(new object[] { VideoCameraType.Fixed, VideoCameraType.Ptz });
+        }
+
+        /// <summary>
+        /// Binds the fields to the camera before the Load event reaches derived editors.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            numberNUpDn.DataBindings.Add("Value", DataObject, "Number", true, DataSourceUpdateMode.OnPropertyChanged);
+            cameraTypeCboBox.DataBindings.Add("SelectedItem", DataObject, "VideoCameraType", true, DataSourceUpdateMode.OnPropertyChanged);
+            base.OnLoad(e);
         }
 
         /// <summary>
