@@ -55,11 +55,7 @@ namespace SoftwareHouse.CrossFire.Common.ClientInterfaceLayer
         /// </summary>
         public object FindObject(ObjectKey key)
         {
-            if (key == null || key.ClassType == null || key.Values == null || key.Values.Length == 0 || !(key.Values[0] is int))
-            {
-                return null;
-            }
-            DataServiceObject found = Find(key.ClassType, (int)key.Values[0]);
+            DataServiceObject found = Find(key);
             if (found != null)
             {
                 found.Load(true);
@@ -69,7 +65,7 @@ namespace SoftwareHouse.CrossFire.Common.ClientInterfaceLayer
 
         public object FindObject(Type type, int objectId)
         {
-            return Find(type, objectId);
+            return Find(new ObjectKey(type, objectId));
         }
 
         public object FindObject(Type type, string where, params object[] args)
@@ -141,7 +137,7 @@ namespace SoftwareHouse.CrossFire.Common.ClientInterfaceLayer
         /// </summary>
         public ServerResult DeleteObject(ObjectKey key)
         {
-            var item = key == null || key.Values == null || !(key.Values[0] is int) ? null : Find(key.ClassType, (int)key.Values[0]);
+            DataServiceObject item = Find(key);
             if (item == null)
             {
                 return new ServerResult { Fault = new Exception("Object not found.") };
@@ -245,10 +241,13 @@ namespace SoftwareHouse.CrossFire.Common.ClientInterfaceLayer
             return table;
         }
 
+        /// <summary>
+        /// The stored values of the key's object, or null; the caller holds the store's lock.
+        /// </summary>
         private Dictionary<string, object> Bag(ObjectKey key)
         {
             Dictionary<string, object> bag = null;
-            if (key != null && key.ClassType != null && key.Values != null && key.Values[0] is int)
+            if (key != null && key.ClassType != null && key.Values != null && key.Values.Length > 0 && key.Values[0] is int)
             {
                 Table(key.ClassType).TryGetValue((int)key.Values[0], out bag);
             }
@@ -262,9 +261,13 @@ namespace SoftwareHouse.CrossFire.Common.ClientInterfaceLayer
             return version;
         }
 
-        private DataServiceObject Find(Type type, int objectId)
+        private DataServiceObject Find(ObjectKey key)
         {
-            return Select(type, null, null).FirstOrDefault(o => o.ObjectID == objectId);
+            lock (storeLock)
+            {
+                Dictionary<string, object> bag = Bag(key);
+                return bag == null ? null : Materialize(key.ClassType, (int)key.Values[0], bag);
+            }
         }
 
         /// <summary>
@@ -281,19 +284,27 @@ namespace SoftwareHouse.CrossFire.Common.ClientInterfaceLayer
                 {
                     if (names.Select((name, i) => Same(row.Value.ContainsKey(name) ? row.Value[name] : null, args[i])).All(m => m))
                     {
-                        var item = (DataServiceObject)Activator.CreateInstance(type);
-                        foreach (KeyValuePair<string, object> value in row.Value)
-                        {
-                            item[value.Key] = value.Value;
-                        }
-                        item.ObjectKey = new ObjectKey(type, row.Key);
-                        item.State = ObjectState.Existing;
-                        item.LoadedVersion = Version(item.ObjectKey);
-                        found.Add(item);
+                        found.Add(Materialize(type, row.Key, row.Value));
                     }
                 }
             }
             return found;
+        }
+
+        /// <summary>
+        /// A fresh instance of a stored object, filled from its bag; the caller holds the lock.
+        /// </summary>
+        private DataServiceObject Materialize(Type type, int objectId, Dictionary<string, object> bag)
+        {
+            var item = (DataServiceObject)Activator.CreateInstance(type);
+            foreach (KeyValuePair<string, object> value in bag)
+            {
+                item[value.Key] = value.Value;
+            }
+            item.ObjectKey = new ObjectKey(type, objectId);
+            item.State = ObjectState.Existing;
+            item.LoadedVersion = Version(item.ObjectKey);
+            return item;
         }
 
         private static bool Same(object stored, object wanted)

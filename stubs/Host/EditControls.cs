@@ -28,6 +28,14 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
         {
             return Place(parent, new NumericUpDown { Maximum = maximum }, null, x, y, 80);
         }
+
+        /// <summary>
+        /// Binds a control's property to a property of the edited object, both ways.
+        /// </summary>
+        internal static void Bind(Control control, string controlProperty, object dataObject, string objectProperty)
+        {
+            control.DataBindings.Add(controlProperty, dataObject, objectProperty, true, DataSourceUpdateMode.OnPropertyChanged);
+        }
     }
 
     public class VideoServerEditControl : UserControl
@@ -107,21 +115,16 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
-            Bind(IPAddress, "Text", "IPAddress");
-            Bind(userNameTxtBox, "Text", "UserID");
-            Bind(passwordTxtBox, "Text", "DecodedPassword");
-            Bind(reenterPasswordTextBox, "Text", "DecodedPassword");
-            Bind(remotePortNUpdn, "Value", "RemotePort");
-            Bind(livePortNUpdn, "Value", "LivePort");
-            Bind(alarmPortNUpdn, "Value", "AlarmPort");
-            Bind(pollPeriodNumUpDn, "Value", "PollPeriod");
-            Bind(onlineCheckBox, "Checked", "Online");
+            Placement.Bind(IPAddress, "Text", DataObject, "IPAddress");
+            Placement.Bind(userNameTxtBox, "Text", DataObject, "UserID");
+            Placement.Bind(passwordTxtBox, "Text", DataObject, "DecodedPassword");
+            Placement.Bind(reenterPasswordTextBox, "Text", DataObject, "DecodedPassword");
+            Placement.Bind(remotePortNUpdn, "Value", DataObject, "RemotePort");
+            Placement.Bind(livePortNUpdn, "Value", DataObject, "LivePort");
+            Placement.Bind(alarmPortNUpdn, "Value", DataObject, "AlarmPort");
+            Placement.Bind(pollPeriodNumUpDn, "Value", DataObject, "PollPeriod");
+            Placement.Bind(onlineCheckBox, "Checked", DataObject, "Online");
             base.OnLoad(e);
-        }
-
-        private void Bind(Control control, string controlProperty, string objectProperty)
-        {
-            control.DataBindings.Add(controlProperty, DataObject, objectProperty, true, DataSourceUpdateMode.OnPropertyChanged);
         }
 
         private void ImportCameraBtn_Click(object sender, EventArgs e)
@@ -194,8 +197,8 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
-            numberNUpDn.DataBindings.Add("Value", DataObject, "Number", true, DataSourceUpdateMode.OnPropertyChanged);
-            cameraTypeCboBox.DataBindings.Add("SelectedItem", DataObject, "VideoCameraType", true, DataSourceUpdateMode.OnPropertyChanged);
+            Placement.Bind(numberNUpDn, "Value", DataObject, "Number");
+            Placement.Bind(cameraTypeCboBox, "SelectedItem", DataObject, "VideoCameraType");
             base.OnLoad(e);
         }
 
