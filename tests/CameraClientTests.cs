@@ -126,6 +126,7 @@ namespace Watchdog.Tests
             Ui.Run(dialogs =>
             {
                 VideoCameraObjectViewer viewer = Retrieve(View());
+                Assert.Empty(dialogs.Texts);
                 Assert.Equal("Playback", Text(viewer, "VideoModeLbl"));
                 Assert.Equal(LiveUrl + "?pos=2024-01-02T03:04:05.000&speed=1", Address(viewer).OriginalString);
                 Assert.Equal(90, Ui.Field<TrackBar>(viewer, "recordedVideoTrack").Maximum);
@@ -138,6 +139,19 @@ namespace Watchdog.Tests
                 Assert.Equal(LiveUrl, Address(viewer).OriginalString);
                 ComboBox rate = Ui.Field<ComboBox>(viewer, "rateDropDown");
                 Assert.True(rate.SelectedIndex == 1 && !rate.Enabled && !Ui.Field<Button>(viewer, "exportBtn").Enabled);
+            });
+        }
+
+        [Fact]
+        public void ARetrievalStoppedBeforeItStartsReportsTheTimeout()
+        {
+            Ui.Run(dialogs =>
+            {
+                VideoCameraObjectViewer viewer = View();
+                Ui.Field<Panel>(viewer, "timeRange").Controls.OfType<Button>().Single().PerformClick();
+                Click(viewer, "stopBtn");
+                Assert.True(Ui.Until(() => dialogs.Texts.Count == 1));
+                Assert.Equal("Video retrieval timed out, please try clicking Play again.", dialogs.Texts[0]);
             });
         }
 

@@ -89,14 +89,17 @@ namespace Watchdog.Tests
             Ui.Run(dialogs =>
             {
                 VideoServerObject server = NewServer();
-                Ui.Field<Button>(Open(server), "connectServerBtn").PerformClick();
+                VideoServerObjectEditor editor = Open(server);
+                Ui.Field<Button>(editor, "connectServerBtn").PerformClick();
                 Assert.True(server.Online && server.CommRestore && !server.Commloss);
+                Assert.True(Ui.Field<CheckBox>(editor, "onlineCheckBox").Checked);
                 Assert.Equal(new[] { "Connection was successfully established." }, dialogs.Texts);
 
                 dialogs.Texts.Clear();
-                VideoServerObject wrong = NewServer("wrong");
-                Ui.Field<Button>(Open(wrong), "connectServerBtn").PerformClick();
-                Assert.True(!wrong.Online && wrong.Commloss && wrong.VideoServerAlarm == VideoServerAlarm.Commloss);
+                server.DecodedPassword = "wrong";
+                Ui.Field<Button>(editor, "connectServerBtn").PerformClick();
+                Assert.True(!server.Online && server.Commloss && server.VideoServerAlarm == VideoServerAlarm.Commloss);
+                Assert.False(Ui.Field<CheckBox>(editor, "onlineCheckBox").Checked);
                 Assert.StartsWith("Connection error occurred. ", Assert.Single(dialogs.Texts));
             });
         }

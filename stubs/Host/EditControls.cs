@@ -101,7 +101,7 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
             camerasListView.Columns.Add("Number", 80);
             camerasListView.Columns.Add("Type", 80);
             // Registered here, so it runs before the Click handlers of derived editors.
-            connectServerBtn.Click += (sender, e) => IsUnitPresent();
+            connectServerBtn.Click += (sender, e) => ReadOnline(IsUnitPresent());
             importCameraBtn.Click += ImportCameraBtn_Click;
         }
 
@@ -131,7 +131,7 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
         {
             try
             {
-                if (IsUnitPresent())
+                if (ReadOnline(IsUnitPresent()))
                 {
                     ImportedCameras = GetAllCameras();
                     camerasListView.Items.Clear();
@@ -155,6 +155,16 @@ namespace SoftwareHouse.CrossFire.Client.VideoClientComponents
         protected virtual bool IsUnitPresent()
         {
             return false;
+        }
+
+        /// <summary>
+        /// Reads Online back into its check box after a connection check, because the objects
+        /// raise no change events for the binding to follow.
+        /// </summary>
+        private bool ReadOnline(bool present)
+        {
+            onlineCheckBox.DataBindings["Checked"]?.ReadValue();
+            return present;
         }
 
         public virtual void Saving(object sender, SoftwareHouse.CrossFire.Client.Core.SaveObjectEventArgs args)

@@ -202,8 +202,9 @@ namespace SyteRio
         {
             try
             {
-                // Marks the retrieval as pending, so a stop before StreamStarted is reported as a
-                // timeout.
+                // Stops the running stream first, then marks the retrieval as pending, so only a
+                // stop of its own stream before StreamStarted is reported as a timeout.
+                OnStop();
                 IsConnecting = true;
                 isLive = false;
                 recordedVideoTrack.Enabled = true;
