@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Xml;
@@ -109,12 +110,12 @@ namespace Watchdog.Tests
         }
 
         [Fact]
-        public void Link_AddNewOfATemplateWithoutParentTypeStoresNothing()
+        public void Link_AddNewOfATemplateWithoutParentTypeStoresItWithNone()
         {
             VideoServerObject server = Store.Server(1);
 
-            Assert.False(WatchdogVideoCameraObjectEx.AddNew(new WatchdogVideoCameraObjectEx { CameraID = 9, ParentID = server.ObjectID }));
-            Assert.Null(WatchdogVideoCameraObjectEx.FindObjectByAddress(9, server.ObjectID));
+            Assert.True(WatchdogVideoCameraObjectEx.AddNew(new WatchdogVideoCameraObjectEx { CameraID = 9, ParentID = server.ObjectID }));
+            Assert.Null(WatchdogVideoCameraObjectEx.FindObjectByAddress(9, server.ObjectID).ParentClassType);
         }
 
         [Fact]
@@ -187,6 +188,18 @@ namespace Watchdog.Tests
             Assert.Matches(@"<Note>\s*</Note>", xml);
             Sample back = xml.FromXml<Sample>();
             Assert.Equal(new object[] { "a<b", 3, "" }, new object[] { back.Name, back.Number, back.Note });
+        }
+
+        [Fact]
+        public void XmlTextWriterFull_WithoutRemovingNamespacesKeepsThem()
+        {
+            var text = new StringWriter();
+            var writer = new StringExtensions.XmlTextWriterFull(text);
+            writer.WriteStartElement("n", "Note", "urn:a");
+            writer.WriteEndElement();
+            writer.Flush();
+
+            Assert.Matches(@"^<n:Note xmlns:n=""urn:a"">\s*</n:Note>$", text.ToString());
         }
 
         [Fact]

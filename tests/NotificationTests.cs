@@ -13,9 +13,14 @@ namespace Watchdog.Tests
 {
     public class NotificationTests
     {
+        static object Field(WatchdogService service, string name)
+        {
+            return typeof(WatchdogService).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+        }
+
         static string HostOf(WatchdogService service)
         {
-            return ((Uri)typeof(WatchdogService).GetField("hostUrl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service)).AbsoluteUri;
+            return ((Uri)Field(service, "hostUrl")).AbsoluteUri;
         }
 
         [Fact]
@@ -38,6 +43,38 @@ namespace Watchdog.Tests
             Assert.Equal("http://camera.example/", host);
             Assert.Same(asyncHost.Task, await Task.WhenAny(asyncHost.Task, Task.Delay(5000)));
             Assert.Equal("https://camera.example/", await asyncHost.Task);
+        }
+
+        [Fact]
+        public void Send_ConnectsWithTheAccountOfTheProgramsConfiguration()
+        {
+            // A domain of its own reads the test assembly's App.config as the program's configuration.
+            string assembly = typeof(ConfiguredSend).Assembly.Location;
+            var domain = AppDomain.CreateDomain("configured", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(assembly), ConfigurationFile = assembly + ".config" });
+            try
+            {
+                var send = (ConfiguredSend)domain.CreateInstanceAndUnwrap(typeof(ConfiguredSend).Assembly.FullName, typeof(ConfiguredSend).FullName);
+
+                Assert.Equal("notifier:secret", send.Account("http://camera.example"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        public sealed class ConfiguredSend : MarshalByRefObject
+        {
+            public string Account(string url)
+            {
+                string account = null;
+                NotificationManager.SendNotificationMessage(url, s =>
+                {
+                    account = Field(s, "userName") + ":" + Field(s, "password");
+                    return null;
+                });
+                return account;
+            }
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service;
 using SoftwareHouse.CrossFire.Common.Core;
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.Net;
 using System.Threading.Tasks;
@@ -9,6 +10,14 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
 {
     public static class NotificationManager
     {
+        /// <summary>
+        /// The account the service connects with: the NotificationUserName and NotificationPassword
+        /// settings of the program's configuration, admin and admin when they are not set.
+        /// </summary>
+        private static string UserName => ConfigurationManager.AppSettings["NotificationUserName"] ?? "admin";
+
+        private static string Password => ConfigurationManager.AppSettings["NotificationPassword"] ?? "admin";
+
         /// <summary>
         /// Fire-and-forget: returns at once, and the caller never sees errors or the response.
         /// </summary>
@@ -21,7 +30,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
             // Keeps only scheme and host; path and port from url are dropped and the service gets
             // the port argument instead.
             string fullHostUrl = baseUrl.DnsSafeHost;
-            if (!fullHostUrl.Contains("http"))
+            if (!fullHostUrl.Contains("://"))
             {
                 fullHostUrl = baseUrl.Scheme + "://" + fullHostUrl;
             }
@@ -30,7 +39,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
             {
                 try
                 {
-                    using (WatchdogService service = new WatchdogService(new Uri(fullHostUrl), "admin", "admin", 80, -1))
+                    using (WatchdogService service = new WatchdogService(new Uri(fullHostUrl), UserName, Password, 80, -1))
                     {
                         HttpWebResponse response = sendMessageAction(service);
                         // A non-OK status is not logged; only exceptions reach the error log.
@@ -55,15 +64,15 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
             Uri baseUrl = new Uri(url);
 
             string fullHostUrl = baseUrl.DnsSafeHost;
-            if (!fullHostUrl.Contains("http"))
+            if (!fullHostUrl.Contains("://"))
             {
                 fullHostUrl = baseUrl.Scheme + "://" + fullHostUrl;
             }
 
             try
             {
-                // Connects with fixed credentials rather than the server's configured ones.
-                using (WatchdogService service = new WatchdogService(new Uri(fullHostUrl), "admin", "admin", 80, -1))
+                // Connects with the configured notification account rather than the server's one.
+                using (WatchdogService service = new WatchdogService(new Uri(fullHostUrl), UserName, Password, 80, -1))
                 {
                     HttpWebResponse response = sendMessageAction(service);
                     if (response != null && response.StatusCode != HttpStatusCode.OK)

@@ -325,12 +325,17 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
 
                 if (dataServiceCollection != null)
                 {
-                    foreach (IDataServiceObject dataServiceObject in dataServiceCollection)
+                    try
                     {
-                        ClientServerConnection.Instance.DeleteObject(dataServiceObject.ObjectKey);
+                        foreach (IDataServiceObject dataServiceObject in dataServiceCollection)
+                        {
+                            ClientServerConnection.Instance.DeleteObject(dataServiceObject.ObjectKey);
+                        }
                     }
-
-                    dataServiceCollection.Dispose();
+                    finally
+                    {
+                        dataServiceCollection.Dispose();
+                    }
                 }
             }
             catch (Exception exception)

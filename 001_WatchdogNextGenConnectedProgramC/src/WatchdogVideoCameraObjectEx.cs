@@ -225,8 +225,9 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
             }
             set
             {
-                // Only the full name is persisted. A type with no full name clears the column.
-                if (value.FullName != null)
+                // Only the full name is persisted. A null type, or a type with no full name, clears
+                // the column.
+                if (value != null && value.FullName != null)
                     this["ParentClassType"] = value.FullName;
                 else
                     this["ParentClassType"] = null;
@@ -377,8 +378,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
             intObject.Status = this.Status;
             intObject.PartitionID = this.PartitionID;
             intObject.ParentID = this.ParentID;
-            // The ParentClassType setter reads value.FullName, so a null parent type on the source
-            // throws here.
+            // A null parent type on the source clears the column on the copy.
             intObject.ParentClassType = this.ParentClassType;
             // The base copy runs last, after all of this class's persistent fields are set.
             base.CopyTo(newObject);

@@ -109,7 +109,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects.Extensions
                 }
                 else
                 {
-                    base.WriteStartElement(localName);
+                    base.WriteStartElement(prefix, localName, ns);
                 }
             }
 

@@ -134,7 +134,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Extensions
                 }
                 else
                 {
-                    base.WriteStartElement(localName);
+                    base.WriteStartElement(prefix, localName, ns);
                 }
                 
             }
