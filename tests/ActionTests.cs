@@ -62,7 +62,7 @@ namespace Watchdog.Tests
 
             var line = RunOnce(false, server, LinkedCamera(server));
 
-            var match = Regex.Match(line ?? "", "^EVENT timestamp=(\\S+) source=Lobby caption=Lobby cameras=(.+)$");
+            var match = Regex.Match(line ?? "", "^EVENT timestamp=(\\S+) source=Lobby caption=Lobby description=Generic event sent by camera: Lobby cameras=(.+)$");
             Assert.True(match.Success, line);
             Assert.Equal(Rec + "," + Rec, match.Groups[2].Value);
             var sent = DateTime.ParseExact(match.Groups[1].Value, "yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture);

@@ -22,7 +22,7 @@ namespace Watchdog.Tests
         [Fact]
         public void FromXml_ReadsACameraReplyWithQuotedNames()
         {
-            reply cameras = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<reply>\n<element><id>{a}</id><name>Cam &quot;1&quot;</name><status>Online</status></element>\n<element><id>{b}</id><name>Yard</name></element>\n</reply>".FromXml<reply>();
+            reply cameras = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<reply note=\"say &quot;hi&quot;\">\n<element><id>{a}</id><name>Cam &quot;1&quot;</name><status>Online</status></element>\n<element><id>{b}</id><name>Yard</name></element>\n</reply>".FromXml<reply>();
 
             Assert.Equal(new[] { "{a}:Cam \"1\":Online", "{b}:Yard:" }, cameras.element.Select(c => c.id + ":" + c.name + ":" + c.status));
         }

@@ -86,12 +86,12 @@ namespace Watchdog.Tests
 
             Assert.True(service.AddBookmark(Rec, "Door forced", new DateTime(2020, 3, 10, 18, 39, 9, 180, DateTimeKind.Utc), 5000, "Door 3"));
             Assert.False(service.AddBookmark("{00000000-0000-0000-0000-000000000000}", "Door forced", DateTime.UtcNow, 5000, "Door 3"));
-            Assert.True(service.SendGenericEvent(Rec, "Reader 3", "Forced", "unused", new DateTime(2020, 3, 10, 18, 39, 9, 180)));
+            Assert.True(service.SendGenericEvent(Rec, "Reader 3", "Forced", "Door 3 forced", new DateTime(2020, 3, 10, 18, 39, 9, 180)));
 
             Assert.Equal(new[]
             {
                 "BOOKMARK camera=" + Rec + " name=Door forced description=Door 3 startTime=1583865549180 duration=5000",
-                "EVENT timestamp=2020-03-10T18:39:09.180 source=Reader 3 caption=Forced cameras=" + Rec + "," + Rec,
+                "EVENT timestamp=2020-03-10T18:39:09.180 source=Reader 3 caption=Forced description=Door 3 forced cameras=" + Rec + "," + Rec,
             }, RecordsSince(before));
         }
 

@@ -75,6 +75,15 @@ namespace Watchdog.Tests
                 Assert.Equal(new[] { "GET done", "PUT done", "POST done" }, completed);
                 Assert.Equal(new[] { "GET /api/ application/json", "PUT /api/ application/x-www-form-urlencoded;charset=us-ascii", "POST /api/ application/json", "GET /api/fail application/x-www-form-urlencoded;charset=us-ascii" },
                     peer.Hits.Select(h => h.Method + " " + h.Path + " " + h.Headers["Content-Type"]));
+
+                using (var failing = WebClientService.CreateService(new Uri(peer.Url, "api/fail"), "user", "secret"))
+                {
+                    var failed = new WebClientRequest(failing);
+                    var failure = new ManualResetEventSlim();
+                    failed.ProcessRequestCompleted += (s, e) => failure.Set();
+                    failed.PostRequestAsync(Encoding.ASCII.GetBytes("{}"), PostMethodType.POST);
+                    Assert.True(failure.Wait(5000));
+                }
             }
         }
 
@@ -95,6 +104,7 @@ namespace Watchdog.Tests
                 request.GetRequest("data", WebContentType.Default);
                 request.GetRequest("data", WebContentType.Default);
 
+                Assert.True(request.IsProcessRequestCompleted);
                 Assert.Equal(new[] { "POST /login", "GET /data", "GET /data" }, peer.Hits.Select(h => h.Method + " " + h.Path));
                 Assert.Equal("username=user&password=p%26ss", Encoding.ASCII.GetString(peer.Hits[0].Body));
                 Assert.Null(peer.Hits[0].Headers["Cookie"]);

@@ -131,6 +131,12 @@ namespace VmsServer
             switch (path)
             {
                 case "/api/moduleInformation":
+                    if (Get(query, "format") == "xml")
+                    {
+                        Send(response, 200, "application/xml; charset=utf-8", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<reply><id>"
+                            + SecurityElement.Escape(serverId) + "</id><name>VMS</name><version>1.0</version></reply>\n");
+                        return;
+                    }
                     var id = Json(serverId);
                     SendJson(response, "{\"reply\":{\"id\":" + id + ",\"localSystemId\":" + id
                         + ",\"name\":\"VMS\",\"version\":\"1.0\"}}");
@@ -236,7 +242,8 @@ namespace VmsServer
                 return;
             }
             Record("EVENT timestamp=" + Get(query, "timestamp") + " source=" + Get(query, "source")
-                + " caption=" + Get(query, "caption") + " cameras=" + string.Join(",", found.Select(c => c.Id)));
+                + " caption=" + Get(query, "caption") + " description=" + Get(query, "description")
+                + " cameras=" + string.Join(",", found.Select(c => c.Id)));
             SendJson(response, Ok);
         }
 

@@ -166,9 +166,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Extensions
 
             xdDoc.LoadXml(xmlData);
 
-            // Entity quotes are turned back into literal quotes before deserialization.
-            xmlData = xmlData.Replace("&quot;", "\"");
-
             using (MemoryStream memStream = new MemoryStream(Encoding.UTF8.GetBytes(xmlData)))
             {
 

@@ -67,7 +67,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             }
         }
 
-        ~Service() => Dispose(true);
+        ~Service() => Dispose(false);
 
         /// <summary>
         /// Implemented explicitly, so Dispose is reachable only through an IDisposable reference or

@@ -134,9 +134,9 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         {
             var ip = hostUrl.DnsSafeHost;
 
-            // The query asks for xml, yet the body is parsed as JSON below; if the text does not
+            // The query asks for json, which the body is parsed as below; if the text does not
             // parse, the method returns null.
-            string cameraList = string.Format("/api/moduleInformation?format=xml");
+            string cameraList = string.Format("/api/moduleInformation?format=json");
 
             var response = this.GetRequest(
                 new Uri(hostUrl, cameraList).AbsoluteUri, userName, password, "");
@@ -532,13 +532,12 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             var ip = hostUrl.DnsSafeHost;
 
             // The placeholders are out of order on purpose to match the argument list: {3} is
-            // start, {4} duration, {5} description, {6} the timeout 0, {7} the tag. name,
-            // description and cameraID are not URL-escaped, so '&' or '#' in them changes the
-            // query.
+            // start, {4} duration, {5} description, {6} the timeout 0, {7} the tag. name and
+            // description are URL-escaped, so '&' or '#' in them stays part of their value.
             string command = string.Format(
                 "/ec2/bookmarks/add?guid={0}&cameraId={1}&name={2}&description={5}&timeout={6}&startTime={3}&duration={4}&tag={7}",
-                Guid.NewGuid().ToString(), cameraID, name, Math.Round(timer.TotalMilliseconds),
-                durationMilliseconds, description, 0, "DW Spectrum");
+                Guid.NewGuid().ToString(), cameraID, Uri.EscapeDataString(name), Math.Round(timer.TotalMilliseconds),
+                durationMilliseconds, Uri.EscapeDataString(description), 0, "DW Spectrum");
 
             var response = this.GetRequest(
                 new Uri(hostUrl, command).AbsoluteUri, userName, password, "");
@@ -552,8 +551,8 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         }
 
         /// <summary>
-        /// description is required but never sent; only timestamp, source, caption and the camera
-        /// reference reach the server.
+        /// Timestamp, source, caption, description and the camera reference reach the server;
+        /// source, caption and description are URL-escaped.
         /// </summary>
         public override bool SendGenericEvent(string cameraID, string source, string caption, string description, DateTime startTime)
         {
@@ -575,8 +574,8 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             var ip = hostUrl.DnsSafeHost;
 
             //hostUrl/api/createEvent?source=mySource& caption=myCaption& description=myDescription& timestamp=2015-08-25T05%3A45%3A00.450& metadata={"cameraRefs":["{3439e417-a725-7904-4cca-e294b1cf2312} "]}
-            string command = string.Format("/api/createEvent?timestamp={0}&source={1}&caption={2}&metadata={{\"cameraRefs\":[\"{3}\",\"{4}\"]}}",
-                startTime.ToString("yyyy-MM-ddTHH:mm:ss.fff"), source, caption, cameraID, cameraID);
+            string command = string.Format("/api/createEvent?timestamp={0}&source={1}&caption={2}&description={5}&metadata={{\"cameraRefs\":[\"{3}\",\"{4}\"]}}",
+                startTime.ToString("yyyy-MM-ddTHH:mm:ss.fff"), Uri.EscapeDataString(source ?? ""), Uri.EscapeDataString(caption), cameraID, cameraID, Uri.EscapeDataString(description));
 
             var response = this.GetRequest(
                 new Uri(hostUrl, command).AbsoluteUri, userName, password, "");
@@ -952,6 +951,10 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
             request.KeepAlive = true;
 
+            if (timeout != -1)
+            {
+                request.Timeout = timeout;
+            }
 
             strMethod = commandType;
             strUri = request.Address.AbsolutePath + request.Address.Query;
@@ -1033,7 +1036,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                 }
                 else
                 {
-                    return null;
+                    throw;
                 }
             }
         }
@@ -1085,7 +1088,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
             if (timeout != -1)
             {
-                request.Timeout = 300000;// timeout session
+                request.Timeout = timeout;// timeout session
             }
 
             if (body != null)

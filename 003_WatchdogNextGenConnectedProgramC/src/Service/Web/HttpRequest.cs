@@ -59,13 +59,12 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
         /// </summary>
         protected virtual void RaiseProcessRequestCompleted(TOutput response)
         {
-            // IsProcessRequestCompleted is only set when at least one handler is subscribed, so
-            // with no subscribers it stays false even after a request finishes.
+            // IsProcessRequestCompleted is set after the handlers ran, also when none is subscribed.
             if (ProcessRequestCompleted != null)
             {
                 ProcessRequestCompleted(this, new EventArgs<TOutput>(response));
-                IsProcessRequestCompleted = true;
             }
+            IsProcessRequestCompleted = true;
         }
     }
 }

@@ -46,11 +46,11 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
         }
 
         /// <summary>
-        /// The finalizer passes true, so the component is also disposed during finalization.
+        /// The finalizer passes false, so the component, finalized on its own, is left alone.
         /// </summary>
         ~HttpService()
         {
-            Dispose(true);
+            Dispose(false);
         }
 
         public void Dispose()

@@ -172,8 +172,8 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
         }
 
         /// <summary>
-        /// Fire and forget: the task result and any exception are not observed here, so completion
-        /// is reported only through the event.
+        /// Fire and forget: completion is reported only through the event, which carries null when
+        /// the request failed.
         /// </summary>
         public override void PostRequestAsync(byte[] request, PostMethodType posMethod = PostMethodType.POST)
         {
@@ -183,7 +183,8 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
                 throw new ArgumentNullException("request");
             }
 
-            Task.Factory.StartNew<byte[]>(() => PostRequest(request, posMethod));                    
+            Task.Factory.StartNew<byte[]>(() => PostRequest(request, posMethod))
+                .ContinueWith(t => RaiseProcessRequestCompleted(null), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public override void PostRequestAsync(byte[] request, WebContentType contentType, PostMethodType posMethod = PostMethodType.POST)
@@ -195,7 +196,8 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
             }
 
             Task.Factory.StartNew<byte[]>(
-                () => PostRequest(request, contentType, posMethod));
+                () => PostRequest(request, contentType, posMethod))
+                .ContinueWith(t => RaiseProcessRequestCompleted(null), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -293,6 +295,9 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
         {
             if (this.Service != null)
             {
+                // Headers of an earlier request are dropped first, so none carries into this one.
+                Service.Headers.Clear();
+
                 // The checks are separate ifs; at most one matches since the enum values differ.
                 if (contentType == WebContentType.Default)
                 {
@@ -315,8 +320,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
                 // overrides them; a null value throws when ToString is called.
                 if (additionalHeaderParameters != null && additionalHeaderParameters.Count > 0)
                 {
-                    // Headers persist on the shared client, so values set here carry into later
-                    // requests unless overwritten.
                     additionalHeaderParameters.ToList().ForEach(h => Service.Headers[h.Key] = h.Value.ToString());
                 }
             }
