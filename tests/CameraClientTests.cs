@@ -156,6 +156,17 @@ namespace Watchdog.Tests
         }
 
         [Fact]
+        public void ARangeOfAFractionalLengthStopsAtItsEnd()
+        {
+            Ui.Run(dialogs =>
+            {
+                VideoCameraObjectViewer viewer = Retrieve(View(), 1.5);
+                Assert.Equal(1, Ui.Field<TrackBar>(viewer, "recordedVideoTrack").Maximum);
+                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Stopped", 5000));
+            });
+        }
+
+        [Fact]
         public void PauseResumesInPlaceAndStopThenPlayReconnectsAtTheRangeStart()
         {
             Ui.Run(dialogs =>
@@ -255,12 +266,13 @@ namespace Watchdog.Tests
         }
 
         /// <summary>
-        /// Retrieves 90 seconds from From with the time-range panel's Retrieve button.
+        /// Retrieves 90 seconds, or the given length, from From with the time-range panel's Retrieve
+        /// button.
         /// </summary>
-        private static VideoCameraObjectViewer Retrieve(VideoCameraObjectViewer viewer)
+        private static VideoCameraObjectViewer Retrieve(VideoCameraObjectViewer viewer, double seconds = 90)
         {
             Ui.Field<DateTimePicker>(viewer, "fromPicker").Value = From;
-            Ui.Field<DateTimePicker>(viewer, "toPicker").Value = From.AddSeconds(90);
+            Ui.Field<DateTimePicker>(viewer, "toPicker").Value = From.AddSeconds(seconds);
             Ui.Field<Panel>(viewer, "timeRange").Controls.OfType<Button>().Single().PerformClick();
             Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Playing"));
             return viewer;

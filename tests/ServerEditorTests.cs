@@ -62,6 +62,22 @@ namespace Watchdog.Tests
         }
 
         [Fact]
+        public void ImportFromAVmsWithoutCamerasListsNone()
+        {
+            using (var empty = new VmsFixture(new VmsServer.Camera[0]))
+            {
+                Ui.Run(dialogs =>
+                {
+                    VideoServerObjectEditor editor = Show(NewServer());
+                    Ui.Field<NumericUpDown>(editor, "remotePortNUpdn").Value = empty.Port;
+                    Ui.Field<Button>(editor, "importCameraBtn").PerformClick();
+                    Assert.Empty(Imported(editor));
+                    Assert.Empty(dialogs.Texts);
+                });
+            }
+        }
+
+        [Fact]
         public void LoadShowsTheObjectsChoicesWithPortsAt7011AndServerOnlyOpenForANewServer()
         {
             Ui.Run(dialogs =>

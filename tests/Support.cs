@@ -22,12 +22,17 @@ namespace Watchdog.Tests
         public const string OfflineCamera = "{2b1c4d5e-0000-4000-8000-000000000005}";
 
         public VmsFixture()
+            : this(VmsServer.Camera.Load("cameras.txt"))
+        {
+        }
+
+        internal VmsFixture(System.Collections.Generic.IList<VmsServer.Camera> cameras)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Server = new VmsServer.VmsHttpServer(Port, "admin", "admin", ServerId, VmsServer.Camera.Load("cameras.txt"));
+            Server = new VmsServer.VmsHttpServer(Port, "admin", "admin", ServerId, cameras);
             Server.Start();
         }
 

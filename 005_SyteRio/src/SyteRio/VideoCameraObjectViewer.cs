@@ -163,23 +163,26 @@ namespace SyteRio
         {
             try
             {
-                Bitmap snapshot = streamPlayerControl1.GetCurrentFrame();
-                // A null frame means nothing is decoded yet; no dialog is shown then.
-                if (snapshot != null)
+                using (Bitmap snapshot = streamPlayerControl1.GetCurrentFrame())
                 {
-                    SaveFileDialog saveDialog = new SaveFileDialog();
-                    // The default name carries the capture time to the second, so saves within one
-                    // second share a name.
-                    saveDialog.FileName = $"snapshot_{DateTime.Now.ToString("yyyy-MM-dd_HH.mm.ss")}.jpeg";
-                    saveDialog.Filter = "jpeg files (*.jpeg)|*.jpeg";
-                    if (saveDialog.ShowDialog() == DialogResult.OK)
+                    // A null frame means nothing is decoded yet; no dialog is shown then.
+                    if (snapshot != null)
                     {
-                        using (FileStream fs = new FileStream(saveDialog.FileName, FileMode.Create))
+                        using (SaveFileDialog saveDialog = new SaveFileDialog())
                         {
-                            var data = ImageToByte(snapshot);
-                            fs.Write(data, 0, data.Length);
+                            // The default name carries the capture time to the second, so saves
+                            // within one second share a name.
+                            saveDialog.FileName = $"snapshot_{DateTime.Now.ToString("yyyy-MM-dd_HH.mm.ss")}.jpeg";
+                            saveDialog.Filter = "jpeg files (*.jpeg)|*.jpeg";
+                            if (saveDialog.ShowDialog() == DialogResult.OK)
+                            {
+                                using (FileStream fs = new FileStream(saveDialog.FileName, FileMode.Create))
+                                {
+                                    snapshot.Save(fs, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                }
+                                MessageBox.Show(this, "Video snapshot was successfully saved.", "DW Spectrum", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxTopMost);
+                            }
                         }
-                        MessageBox.Show(this, "Video snapshot was successfully saved.", "DW Spectrum", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxTopMost);
                     }
                 }
             }
@@ -766,9 +769,9 @@ namespace SyteRio
                         newValue = newValue > 0 ? newValue > recordedVideoTrack.Maximum ? recordedVideoTrack.Maximum : newValue : 0;
                         recordedVideoTrack.Value = newValue;
                         recordedVideoCurrentTime.Text = TimeSpan.FromSeconds(recordedVideoTrack.Value).ToString(@"hh\:mm\:ss");
-                        // Reaching the end of the range stops playback and resets the track bar,
-                        // so playback never runs past endDateTime.
-                        if (recordedVideoTrack.Value >= durationSec)
+                        // Reaching the end of the track, the range's last whole second, stops
+                        // playback and resets the track bar, so playback never runs past endDateTime.
+                        if (recordedVideoTrack.Value >= recordedVideoTrack.Maximum)
                         {
                             OnStop();
                         }

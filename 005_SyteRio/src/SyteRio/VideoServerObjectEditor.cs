@@ -221,10 +221,10 @@ namespace SyteRio
                             // Kept in a field because Saved reuses this list to link cameras after
                             // the server record has an id.
                             wdCameras = serverLink.GetCameras();
-                            ErrorLogger.WriteToDefaultLog("DWSpectrum.GetAllCameras Start() - Get " + ((wdCameras != null)? wdCameras.element.Count().ToString():"-null-") + " Cameras", EventLogEntryType.Information);
+                            ErrorLogger.WriteToDefaultLog("DWSpectrum.GetAllCameras Start() - Get " + ((wdCameras != null && wdCameras.element != null)? wdCameras.element.Count().ToString():"-null-") + " Cameras", EventLogEntryType.Information);
 
 
-                            if (wdCameras != null)
+                            if (wdCameras != null && wdCameras.element != null)
                             {
                                 // External ids of cameras already linked to this server, so they
                                 // are not offered again.

@@ -98,6 +98,10 @@ namespace Watchdog.NextGenConnectedProgram.VideoClientComponent.Client.Actions
                 this.WatchdogServerSelection.Text = ds.Name;
                 this.VideoServerName = ds.Name;
                 this.WatchdogCameraSelection.Value = new SoftwareHouse.CrossFire.Common.Core.ObjectKey(typeof(Watchdog.NextGenConnectedProgram.Common.Objects.VideoCameraObject), 0);
+                // The camera chosen on the earlier server no longer applies.
+                this.VideoCameraObjectKey = (SoftwareHouse.CrossFire.Common.Core.ObjectKey)this.WatchdogCameraSelection.Value;
+                this.VideoCameraName = string.Empty;
+                this.WatchdogCameraSelection.Text = this.VideoCameraName;
             }
         }
 

@@ -19,7 +19,7 @@ namespace Watchdog.NextGenConnectedProgram.VideoClientComponent.Client.Extension
         /// <summary>
         /// A negated class, so a match finds a disallowed character.
         /// </summary>
-        internal const string Letters = @"[^-a-zA-Z\\d;.,':/+ ]";
+        internal const string Letters = @"[^-a-zA-Z\d;.,':/+ ]";
         internal const string HexFormat = @"\A\b[0-9a-fA-F]+\b\Z";
 
 
