@@ -24,8 +24,8 @@ namespace Watchdog.Tests
             {
                 Tuple.Create((Type)null, new[] { typeof(VideoFolder) }),
                 Tuple.Create(typeof(VideoFolder), new[] { typeof(VideoServerObject) }),
-                Tuple.Create(typeof(VideoServerObject), (Type[])null),
-                Tuple.Create(typeof(VideoCameraObject), new[] { typeof(VideoCameraObject) }),
+                Tuple.Create(typeof(VideoServerObject), new[] { typeof(VideoCameraObject) }),
+                Tuple.Create(typeof(VideoCameraObject), (Type[])null),
             };
             foreach (var level in levels)
             {

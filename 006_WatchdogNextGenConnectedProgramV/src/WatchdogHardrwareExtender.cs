@@ -31,9 +31,9 @@ namespace Watchdog.NextGenConnectedProgram.VideoClientComponent.ClientNavigation
             {
                 return new Type[] { typeof(VideoServerObject)};
             }
-            // Any node other than the root, a video folder or a video server, including camera
-            // nodes, offers cameras as children; a video server node gets null.
-            if (node != typeof(VideoServerObject))
+            // A video server node offers cameras as children; camera nodes and any other node get
+            // null.
+            if (node == typeof(VideoServerObject))
             {
                 var result = new List<Type>();
                 result.Add(typeof(VideoCameraObject));
@@ -54,7 +54,7 @@ namespace Watchdog.NextGenConnectedProgram.VideoClientComponent.ClientNavigation
             }
             // Keep this chain identical to the single-argument overload; the key is never
             // consulted, so both must give the same answer for the same type.
-            if (node != typeof(VideoServerObject))
+            if (node == typeof(VideoServerObject))
             {
                 var result = new List<Type>();
                 result.Add(typeof(VideoCameraObject));
@@ -65,7 +65,7 @@ namespace Watchdog.NextGenConnectedProgram.VideoClientComponent.ClientNavigation
 
         /// <summary>
         /// Creation is offered for exactly the types that may appear under the node, so a video
-        /// server node allows nothing to be created.
+        /// server node allows cameras to be created and a camera node nothing.
         /// </summary>
         public override Type[] SupportedTypesForCreation(Type node)
         {
