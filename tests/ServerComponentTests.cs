@@ -140,6 +140,28 @@ namespace Watchdog.Tests
         }
 
         [Fact]
+        public void ServiceHost_ModuleThatFailsToStart_StopsTheServiceAndSuspendsTheStore()
+        {
+            var server = Store.Server(vms.Port);
+            Connection.UpdateObject(server.ObjectKey, new[] { "PollPeriod" }, new object[] { -1 });
+            var others = DisableOthers(server);
+            var service = new Service();
+            try
+            {
+                Connection.Dispose();
+                Call(service, "ConnectToServer", new object[] { null });
+
+                Assert.Null(Field(service, "_driverInstance"));
+                Assert.Equal(ClientConnectivityState.ClientBridgingSuspended, Connection.CurrentConnectivityState);
+            }
+            finally
+            {
+                Store.Connect();
+                EnableAgain(others);
+            }
+        }
+
+        [Fact]
         public void ServiceHost_OnStartUnderMono_StopsAtTheHostServiceCheck()
         {
             var service = new Service();

@@ -328,6 +328,10 @@ namespace Watchdog.NextGenConnectedProgram.ServerComponent.Host
                 catch (Exception ex)
                 {
                     ErrorLogger.WriteToDefaultLog(string.Format(CultureInfo.InvariantCulture, "Exception:  Watchdog.NextGenConnectedProgram.ServerComponent.Host.StartProcess().  Exception Details: {0}", ex.Message), EventLogEntryType.Error);
+                    // The retry timer is gone by now, so a module that did not start stops the
+                    // service, as a lost connection does.
+                    OnStop();
+                    Stop();
                 }
             }
         }
