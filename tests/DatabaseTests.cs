@@ -80,6 +80,7 @@ namespace Watchdog.Tests
 
             Assert.Equal(ids.Take(3), set.Take(3).Select(s => s.ObjectID));
             Assert.Equal(ids.Skip(2).Take(2), set.Take(2, 2).Select(s => s.ObjectID));
+            Assert.Equal(ids.Skip(1).Take(2), set.Take(1, 2).Select(s => s.ObjectID));
             Assert.Null(copy[0]);
             Assert.Equal(ids.Take(2), copy.Skip(1).Select(s => s.ObjectID));
         }
@@ -93,6 +94,46 @@ namespace Watchdog.Tests
             set.Update(server);
 
             Assert.True(((VideoServerObject)ClientServerConnection.Instance.FindObject(server.ObjectKey)).ServerCamerasOnly);
+        }
+
+        [Fact]
+        public void Update_WritesTheOtherPropertiesWhenAGetterThrows()
+        {
+            var probes = new DbDataSet<Probe>();
+            Probe probe = probes.AddAndGet(new Probe());
+            probe.Level = 5;
+
+            probes.Update(probe);
+
+            Assert.Equal(5, ((Probe)ClientServerConnection.Instance.FindObject(probe.ObjectKey)).Level);
+        }
+
+        [Fact]
+        public void CachedIndexer_ReadsTheStoreAgainAfterALostConnection()
+        {
+            DbContext.IsCacheEnabled = true;
+            DbDataSet<VideoServerObject> cached;
+            try
+            {
+                cached = new DbDataSet<VideoServerObject>();
+            }
+            finally
+            {
+                DbContext.IsCacheEnabled = false;
+            }
+            VideoServerObject added = Store.Server(1);
+            int last = StoredIds().Length - 1;
+            ClientServerConnection.Instance.Dispose();
+            try
+            {
+                Assert.Throws<DbDataSetException>(() => cached[last]);
+            }
+            finally
+            {
+                Store.Connect();
+            }
+
+            Assert.Equal(added.ObjectKey, cached[last].ObjectKey);
         }
 
         [Fact]
@@ -129,6 +170,11 @@ namespace Watchdog.Tests
 
             Assert.Equal(new[] { server.ObjectKey }, set.FindBy(Where(server.Name, "admin")).Select(s => s.ObjectKey));
             Assert.Null(set.FindBy(Where(server.Name, "guest")));
+            var disabled = Where(server.Name, "admin");
+            disabled.Add(Tuple.Create<Expression<Func<VideoServerObject, object>>, object>(s => s.Enabled, false));
+            Assert.Null(set.FindBy(disabled));
+            disabled.Add(Tuple.Create<Expression<Func<VideoServerObject, object>>, object>(s => s.Name.ToUpper(), "X"));
+            Assert.Throws<ArgumentException>(() => set.FindBy(disabled));
         }
 
         [Fact]
@@ -243,6 +289,21 @@ namespace Watchdog.Tests
 
             Assert.Contains("Cannot save.The object has changed since you last loaded it", result.Fault.Message);
             Assert.Equal("newer", ClientServerConnectionManager.FindObject<VideoServerObject>(Server, key).UserID);
+        }
+
+        public class Probe : DataServiceObject
+        {
+            public int Level
+            {
+                get { return (int)(this["Level"] ?? 0); }
+                set { this["Level"] = value; }
+            }
+
+            // Throws while no note is set.
+            public int NoteLength
+            {
+                get { return ((string)this["Note"]).Length; }
+            }
         }
     }
 }

@@ -213,7 +213,7 @@ namespace Renvenor.Database
                     }
                 }
             }
-            return serverResult.OperationResult as T;
+            return serverResult?.OperationResult as T;
         }
         /// <summary>
         /// The key and both arrays are forwarded without checks. The returned result may be null.

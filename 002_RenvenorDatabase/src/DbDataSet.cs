@@ -117,11 +117,11 @@ namespace Renvenor.Database
                     {
                         if (!isCachingEnabled || islastDisconnected)
                         {
-                            islastDisconnected = false;
-                            // With caching off, or after a lost connection, the item is fetched as
-                            // a one-record page. Take(index, 1) asks for page index + 1 of size 1,
-                            // so index 0 reads page 1.
+                            // With caching off, or after a lost connection, the item is fetched
+                            // from the server by Take(index, 1), which still sees the flag and
+                            // clears it.
                             var taken = this.Take(index, 1);
+                            islastDisconnected = false;
                             if (taken != null)
                             {
                                 return taken.FirstOrDefault();
@@ -174,7 +174,8 @@ namespace Renvenor.Database
                             entityCollection = this.GetCollectionFromDataBase();
                         }
 
-                        return entityCollection.Count();
+                        // A load that gave no collection counts as no records.
+                        return entityCollection != null ? entityCollection.Count() : 0;
                     }
                 }
 
@@ -821,8 +822,9 @@ namespace Renvenor.Database
                     {
                         islastDisconnected = false;
 
-                        ////CCURE field search index is behind by one
-                        return this.GetPagedCollectionFromDatabase(count, (start / count) + 1);
+                        // The first page of start + count records holds the wanted ones after
+                        // start, whatever start is.
+                        return this.GetPagedCollectionFromDatabase(start + count, 1)?.Skip(start);
                     }
 
                     if (entityCollection != null)
@@ -933,8 +935,8 @@ namespace Renvenor.Database
                                 {
                                     if (!excludedSource.Any(prop => prop.Name == e.Name))
                                     {
-                                        props.Add(e.Name);
                                         values.Add(e.GetValue(item));
+                                        props.Add(e.Name);
                                     }
                                 }
                                 catch
@@ -957,7 +959,7 @@ namespace Renvenor.Database
                             }
 
                             //// Update Collection
-                            var collectionItem = entityCollection.FirstOrDefault(o => o.ObjectID == item.ObjectID);
+                            var collectionItem = entityCollection?.FirstOrDefault(o => o.ObjectID == item.ObjectID);
                             if (collectionItem != null)
                             {
                                 int colectionItemPosition = entityCollection.IndexOf(collectionItem);
@@ -1001,22 +1003,23 @@ namespace Renvenor.Database
                     {
                         try
                         {
-                            // Only selectors of the form x => x.Property are accepted. Any other
-                            // lambda body fails the cast, and the catch below skips the entry.
+                            // Only selectors of the form x => x.Property are accepted; a value-type
+                            // property comes wrapped in a conversion to object. Any other lambda
+                            // body fails the cast, and the catch below refuses the whole search.
                             // Because the value is added only after the cast succeeds, values and
                             // placeholders always stay paired.
-                            var member = (MemberExpression)e.Item1.Body;
+                            var member = (MemberExpression)((e.Item1.Body as UnaryExpression)?.Operand ?? e.Item1.Body);
                             values.Add(e.Item2);
                             whereClasule.Append(string.Format("{0}=?", member.Member.Name));
                             whereClasule.Append(" AND ");
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            throw new ArgumentException("Only property selectors can be searched.", "properties", ex);
                         }
                     });
 
-                    // The length check guarantees at least one condition was appended. If every
-                    // selector was rejected, no query is sent and null is returned.
+                    // The length check guarantees at least one condition was appended.
                     if (whereClasule != null && whereClasule.Length >= 5)
                     {
                         // remove the ending and from the string
