@@ -121,7 +121,6 @@ namespace Renvenor.Database
                             // from the server by Take(index, 1), which still sees the flag and
                             // clears it.
                             var taken = this.Take(index, 1);
-                            islastDisconnected = false;
                             if (taken != null)
                             {
                                 return taken.FirstOrDefault();
