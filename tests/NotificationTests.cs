@@ -90,15 +90,17 @@ namespace Watchdog.Tests
         public void ExceptionInTheAction_IsLoggedNotThrown()
         {
             var output = new StringWriter();
+            var synchronizedOutput = TextWriter.Synchronized(output);
+            string Captured() { lock (synchronizedOutput) return output.ToString(); }
             var original = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(output));
+            Console.SetOut(synchronizedOutput);
             try
             {
                 NotificationManager.SendNotificationMessage("http://camera.example", s => throw new InvalidOperationException("sync boom"));
                 NotificationManager.SendAsyncNotificationMessage("http://camera.example", s => throw new InvalidOperationException("async boom"));
 
                 var watch = Stopwatch.StartNew();
-                while (!output.ToString().Contains("async boom") && watch.ElapsedMilliseconds < 5000)
+                while (!Captured().Contains("async boom") && watch.ElapsedMilliseconds < 5000)
                 {
                     Thread.Sleep(20);
                 }
@@ -108,8 +110,8 @@ namespace Watchdog.Tests
                 Console.SetOut(original);
             }
 
-            Assert.Contains("Error: System.InvalidOperationException: sync boom", output.ToString());
-            Assert.Contains("Error: System.InvalidOperationException: async boom", output.ToString());
+            Assert.Contains("Error: System.InvalidOperationException: sync boom", Captured());
+            Assert.Contains("Error: System.InvalidOperationException: async boom", Captured());
         }
     }
 }
