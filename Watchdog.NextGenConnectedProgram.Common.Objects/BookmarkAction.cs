@@ -57,7 +57,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
                 var videoCamera = ClientServerConnection.Instance.FindObject(CameraObjectKey) as VideoCameraObject;
                 if (videoCamera != null)
                 {
-                    var dontextContext = DatabaseContext.Create();
+                    DatabaseContext.Create();
 
                     // Looks up the video-management camera record by camera number and parent ID
                     // to get its external ID.
@@ -67,15 +67,13 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
                         var videoServerObject = ClientServerConnection.Instance.FindObject(ServerObjectKey) as VideoServerObject;
                         if (videoServerObject != null && videoServerObject.Enabled)
                         {
-                            var server = videoServerObject;
-                            string host = server.IPAddress;
-                            string userId = server.UserID;
-                            string password = server.DecodedPassword;
-                            int port = server.RemotePort;
-                            int livePort = server.LivePort;
+                            string host = videoServerObject.IPAddress;
+                            string userId = videoServerObject.UserID;
+                            string password = videoServerObject.DecodedPassword;
+                            int port = videoServerObject.RemotePort;
                             string scheme = (videoServerObject.IsSecureConnection) ? "https" : "http";
 
-                            if(server.Online)
+                            if(videoServerObject.Online)
                             {
                                 string url = string.Format("{0}://{1}:{2}", scheme, host, port);
 

@@ -58,7 +58,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
                 var videoCamera = ClientServerConnection.Instance.FindObject(CameraObjectKey) as VideoCameraObject;
                 if (videoCamera != null)
                 {
-                    var dontextContext = DatabaseContext.Create();
+                    DatabaseContext.Create();
 
                     // Matches the access-control camera to its video-management record by camera
                     // number and parent ID; that record supplies the external ID used in the
@@ -69,15 +69,13 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
                         var videoServerObject = ClientServerConnection.Instance.FindObject(ServerObjectKey) as VideoServerObject;
                         if (videoServerObject != null && videoServerObject.Enabled)
                         {
-                            var server = videoServerObject;
-                            string host = server.IPAddress;
-                            string userId = server.UserID;
-                            string password = server.DecodedPassword;
-                            int port = server.RemotePort;
-                            int livePort = server.LivePort;
+                            string host = videoServerObject.IPAddress;
+                            string userId = videoServerObject.UserID;
+                            string password = videoServerObject.DecodedPassword;
+                            int port = videoServerObject.RemotePort;
                             string scheme = (videoServerObject.IsSecureConnection) ? "https" : "http";
 
-                            if (server.Online)
+                            if (videoServerObject.Online)
                             {
                                 string url = string.Format("{0}://{1}:{2}", scheme, host, port);
 
