@@ -13,25 +13,25 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects.Extensions
         {
             try
             {
-                var xsSubmit = new XmlSerializer(objectToSerialize.GetType(), string.Empty);
+                var serializer = new XmlSerializer(objectToSerialize.GetType(), string.Empty);
 
-                if (xsSubmit != null)
+                if (serializer != null)
                 {
-                    using (var sww = new MemoryStream())
+                    using (var memStream = new MemoryStream())
                     {
                         if (writeFullEndElement == true)
                         {
-                            XmlTextWriterFull writer = new XmlTextWriterFull(sww, new UTF8Encoding(false), writeFullEndElement);
+                            XmlTextWriterFull writer = new XmlTextWriterFull(memStream, new UTF8Encoding(false), writeFullEndElement);
 
                             if (removeNamespaces == false)
                             {
-                                xsSubmit.Serialize(writer, objectToSerialize);
+                                serializer.Serialize(writer, objectToSerialize);
                             }
                             else
                             {
                                 XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces();
                                 namespaces.Add("", "");
-                                xsSubmit.Serialize(writer, objectToSerialize, namespaces);
+                                serializer.Serialize(writer, objectToSerialize, namespaces);
                             }
 
                         }
@@ -39,19 +39,19 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects.Extensions
                         {
                             if (removeNamespaces == false)
                             {
-                                xsSubmit.Serialize(sww, objectToSerialize);
+                                serializer.Serialize(memStream, objectToSerialize);
                             }
                             else
                             {
                                 XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces();
                                 namespaces.Add("", "");
-                                xsSubmit.Serialize(sww, objectToSerialize, namespaces);
+                                serializer.Serialize(memStream, objectToSerialize, namespaces);
                             }
                         }
 
-                        if (sww != null)
+                        if (memStream != null)
                         {
-                            var outputByteArray = sww.ToArray();
+                            var outputByteArray = memStream.ToArray();
                             return Encoding.UTF8.GetString(outputByteArray).Trim();
                         }
                     }
