@@ -86,7 +86,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
 
         [PersistentProperty("Recording", DbType.Boolean, Nullable = true, IsIndex = false, DefaultValue = false)]
         [NoAuditDetail(NoAuditDetailAttributeOptions.DoNotLogAdd | NoAuditDetailAttributeOptions.DoNotLogUpdate)]
-        [UserSelectable((UserSelectableParams)(UserSelectableParams.User | UserSelectableParams.State))]
+        [UserSelectable(UserSelectableParams.User | UserSelectableParams.State)]
         [UserInterfaceProperty(ControlType = "SoftwareHouse.CrossFire.Client.ClientComponentsFramework.ControlLibrary.CheckBox", QuickSearch = false)]
         [ToolTipText(typeof(VideoCamera), "VideoCameraRecordingToolTipText")]
         public virtual bool Recording
@@ -111,7 +111,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
         /// </value>
         [PersistentProperty("Videoloss", DbType.Boolean, Nullable = true, IsIndex = false, DefaultValue = false)]
         [NoAuditDetail(NoAuditDetailAttributeOptions.DoNotLogAdd | NoAuditDetailAttributeOptions.DoNotLogUpdate)]
-        [UserSelectable((UserSelectableParams)(UserSelectableParams.User | UserSelectableParams.State))]
+        [UserSelectable(UserSelectableParams.User | UserSelectableParams.State)]
         [UserInterfaceProperty(ControlType = "SoftwareHouse.CrossFire.Client.ClientComponentsFramework.ControlLibrary.CheckBox", QuickSearch = false)]
         [ToolTipText(typeof(VideoCamera), "VideoCameraVideolossToolTipText")]
         public override bool Videoloss
@@ -355,9 +355,9 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
         {
             try
             {
-                object[] foundObject = new object[2] { cameraID, serverObjectId };
+                object[] searchParams = new object[2] { cameraID, serverObjectId };
 
-                object objFound = ClientServerConnection.Instance.FindObject(typeof(VideoCameraObject), "Number = ? and ServerID = ?", foundObject);
+                object objFound = ClientServerConnection.Instance.FindObject(typeof(VideoCameraObject), "Number = ? and ServerID = ?", searchParams);
 
                 if (objFound != null)
                 {

@@ -61,15 +61,15 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
         {
             get
             {
-                object g = this["IsSecureConnection"];
+                object storedValue = this["IsSecureConnection"];
 
-                if (g == null)
+                if (storedValue == null)
                 {
                     return true;
                 }
                 else
                 {
-                    return (bool)g;
+                    return (bool)storedValue;
                 }
             }
             set
@@ -88,15 +88,15 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
         {
             get
             {
-                object g = this["ServerCamerasOnly"];
+                object storedValue = this["ServerCamerasOnly"];
 
-                if (g == null)
+                if (storedValue == null)
                 {
                     return false;
                 }
                 else
                 {
-                    return (bool)g;
+                    return (bool)storedValue;
                 }
             }
             set

@@ -129,7 +129,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
                 object o = this["GUID"];
                 // Before the GUID is generated, this returns the all-zero Guid rather than
                 // throwing.
-                return o != null ? (Guid)o : new Guid("00000000000000000000000000000000");
+                return o != null ? (Guid)o : Guid.Empty;
             }
         }
 
@@ -338,9 +338,9 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
             if (eventCollection == null)
                 return;
             // Each entry is cast with "as", so an entry that is not an XFEvent is added as null.
-            foreach (DataServiceObject de in eventCollection)
+            foreach (DataServiceObject item in eventCollection)
             {
-                XFEvent evt = de as XFEvent;
+                XFEvent evt = item as XFEvent;
                 this.Container.Add(evt);
             }
             eventCollection.Dispose();
@@ -365,21 +365,21 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
         {
             // Only this exact type, or a subclass, is accepted. Any other target throws before any
             // field is written.
-            WatchdogVideoCameraObjectEx intObject = newObject as WatchdogVideoCameraObjectEx;
-            if (intObject == null)
+            WatchdogVideoCameraObjectEx targetObject = newObject as WatchdogVideoCameraObjectEx;
+            if (targetObject == null)
                 throw new ArgumentException("CopyTo of WellerexIntercom Object did not get an WellerexIntercom object passed in.");
 
-            intObject.Name = this.Name;
-            intObject.Template = this.Template;
-            intObject.Description = this.Description;
-            intObject.Enabled = this.Enabled;
-            intObject.CameraID = this.CameraID;
-            intObject.ExternalObjectID = this.ExternalObjectID;
-            intObject.Status = this.Status;
-            intObject.PartitionID = this.PartitionID;
-            intObject.ParentID = this.ParentID;
+            targetObject.Name = this.Name;
+            targetObject.Template = this.Template;
+            targetObject.Description = this.Description;
+            targetObject.Enabled = this.Enabled;
+            targetObject.CameraID = this.CameraID;
+            targetObject.ExternalObjectID = this.ExternalObjectID;
+            targetObject.Status = this.Status;
+            targetObject.PartitionID = this.PartitionID;
+            targetObject.ParentID = this.ParentID;
             // A null parent type on the source clears the column on the copy.
-            intObject.ParentClassType = this.ParentClassType;
+            targetObject.ParentClassType = this.ParentClassType;
             // The base copy runs last, after all of this class's persistent fields are set.
             base.CopyTo(newObject);
         }
@@ -434,10 +434,10 @@ namespace Watchdog.NextGenConnectedProgram.Common.Objects
                 // The second argument is matched against ParentID. A camera is identified by its
                 // CameraID under a given parent, so the same CameraID can exist under different
                 // parents.
-                object joCon = ClientServerConnection.Instance.FindObject(typeof(WatchdogVideoCameraObjectEx), "CameraID = ? and ParentID = ?", searchParams);
+                object foundObject = ClientServerConnection.Instance.FindObject(typeof(WatchdogVideoCameraObjectEx), "CameraID = ? and ParentID = ?", searchParams);
                 // A match of another type comes back as null through "as".
-                if (joCon != null)
-                    return joCon as WatchdogVideoCameraObjectEx;
+                if (foundObject != null)
+                    return foundObject as WatchdogVideoCameraObjectEx;
             }
             catch (Exception e)
             {
