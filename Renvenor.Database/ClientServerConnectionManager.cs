@@ -20,7 +20,7 @@ namespace Renvenor.Database
         /// Finds every record of type T matching the where clause. T is sent by its full type name,
         /// not as a Type.
         /// </summary>
-        public static DataServiceCollection FindCollection<T>(CoreApplicationServer server, string whereClausule, object[] args)
+        public static DataServiceCollection FindCollection<T>(CoreApplicationServer server, string whereClause, object[] args)
         {
             if (server == null)
             {
@@ -30,7 +30,7 @@ namespace Renvenor.Database
             // Args are checked only when a where clause is given. An empty clause accepts null
             // args, but a non-empty clause needs a non-null array with no null elements. An empty
             // array passes.
-            if (!String.IsNullOrEmpty(whereClausule))
+            if (!String.IsNullOrEmpty(whereClause))
             {
                 if (args == null)
                 {
@@ -50,7 +50,7 @@ namespace Renvenor.Database
             {
                 // The argument order (type name, clause, args) must match the server's
                 // FindCollection signature, because the request is resolved by name.
-                serverResult = ClientServerConnection.Instance.ServiceRequest(server.ApplicationServerUri, typeof(IDataServiceEngine).FullName, "FindCollection", new object[] { typeof(T).ToString(), whereClausule, args });
+                serverResult = ClientServerConnection.Instance.ServiceRequest(server.ApplicationServerUri, typeof(IDataServiceEngine).FullName, "FindCollection", new object[] { typeof(T).ToString(), whereClause, args });
                 if (serverResult != null)
                 {
                     if (serverResult.Fault != null)
@@ -110,14 +110,14 @@ namespace Renvenor.Database
         /// Returns a single match, or null when there is no result or it is not a T. It uses the
         /// same argument rules as FindCollection&lt;T&gt;.
         /// </summary>
-        public static T FindObject<T>(CoreApplicationServer server, string whereClausule, object[] args) where T : class
+        public static T FindObject<T>(CoreApplicationServer server, string whereClause, object[] args) where T : class
         {
             if (server == null)
             {
                 throw new ArgumentNullException("server");
             }
 
-            if (!String.IsNullOrEmpty(whereClausule))
+            if (!String.IsNullOrEmpty(whereClause))
             {
                 if (args == null)
                 {
@@ -137,7 +137,7 @@ namespace Renvenor.Database
             {
 
                 // The trailing false is passed as given to the server's Find call.
-                serverResult = ClientServerConnection.Instance.ServiceRequest(server.ApplicationServerUri, typeof(IDataServiceEngine).FullName, "Find", new object[] { typeof(T).ToString(), whereClausule, args, false });
+                serverResult = ClientServerConnection.Instance.ServiceRequest(server.ApplicationServerUri, typeof(IDataServiceEngine).FullName, "Find", new object[] { typeof(T).ToString(), whereClause, args, false });
                 if (serverResult != null)
                 {
                     if (serverResult.Fault != null)

@@ -961,9 +961,9 @@ namespace Renvenor.Database
                             var collectionItem = entityCollection?.FirstOrDefault(o => o.ObjectID == item.ObjectID);
                             if (collectionItem != null)
                             {
-                                int colectionItemPosition = entityCollection.IndexOf(collectionItem);
-                                entityCollection.RemoveAt(colectionItemPosition);
-                                entityCollection.Insert(colectionItemPosition, item);
+                                int collectionItemPosition = entityCollection.IndexOf(collectionItem);
+                                entityCollection.RemoveAt(collectionItemPosition);
+                                entityCollection.Insert(collectionItemPosition, item);
                             }
                         }
                     }
@@ -996,7 +996,7 @@ namespace Renvenor.Database
                 {
                     // This builds a parameterised filter such as "Name=? AND Site=?", with the
                     // values kept in the same order as the '?' placeholders.
-                    var whereClasule = new StringBuilder();
+                    var whereClause = new StringBuilder();
 
                     properties.ForEach(e =>
                     {
@@ -1009,8 +1009,8 @@ namespace Renvenor.Database
                             // placeholders always stay paired.
                             var member = (MemberExpression)((e.Item1.Body as UnaryExpression)?.Operand ?? e.Item1.Body);
                             values.Add(e.Item2);
-                            whereClasule.Append(string.Format("{0}=?", member.Member.Name));
-                            whereClasule.Append(" AND ");
+                            whereClause.Append(string.Format("{0}=?", member.Member.Name));
+                            whereClause.Append(" AND ");
                         }
                         catch (Exception ex)
                         {
@@ -1019,12 +1019,12 @@ namespace Renvenor.Database
                     });
 
                     // The length check guarantees at least one condition was appended.
-                    if (whereClasule != null && whereClasule.Length >= 5)
+                    if (whereClause != null && whereClause.Length >= 5)
                     {
                         // remove the ending and from the string
-                        whereClasule.Remove(whereClasule.Length - 5, 5);
+                        whereClause.Remove(whereClause.Length - 5, 5);
 
-                        var coll = ClientServerConnectionManager.FindCollection<TEntity>(responsibleServer, whereClasule.ToString(), values.ToArray());
+                        var coll = ClientServerConnectionManager.FindCollection<TEntity>(responsibleServer, whereClause.ToString(), values.ToArray());
                         // No matches yield null rather than an empty sequence, so callers must
                         // check for null.
                         if (coll != null && coll.Count() > 0)
@@ -1092,7 +1092,7 @@ namespace Renvenor.Database
         /// <param name="e"></param>
         private void ObjectDeleting(object sender, EventArgs e)
         {
-            this.OnObjecDeleting(sender, e);
+            this.OnObjectDeleting(sender, e);
         }
 
         /// <summary>
@@ -1100,7 +1100,7 @@ namespace Renvenor.Database
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="ObjectDeletingEventArgs"/> instance containing the event data.</param>
-        private void OnObjecDeleting(object sender, EventArgs e)
+        private void OnObjectDeleting(object sender, EventArgs e)
         {
             if (ObjectDeletingEvent != null)
             {
