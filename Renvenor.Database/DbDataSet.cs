@@ -1232,8 +1232,7 @@ namespace Renvenor.Database
                 IEnumerable<TEntity> enumeratedCollection = resultCollection.Cast<TEntity>();
                 if (enumeratedCollection != null)
                 {
-                    var list = enumeratedCollection.ToList();
-                    return list;
+                    return enumeratedCollection.ToList();
                 }
             }
 
