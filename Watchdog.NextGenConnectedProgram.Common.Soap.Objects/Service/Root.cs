@@ -16,7 +16,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
     {
         int ResponseTimeOut { get; set; }
         int RequestTimeOut { get; set; }
-        int ResponseRetriveRetries { get; set; }
+        int ResponseRetrieveRetries { get; set; }
         int RequestSendRetries { get; set; }
        
         /// <summary>
@@ -25,8 +25,8 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         event EventHandler<EventArgs> ProcessRequestCompleted;
         bool IsProcessRequestCompleted { get; }
 
-        K PostRequest(T message, PostMethodType posMethod);
+        K PostRequest(T message, PostMethodType postMethod);
 
-        void PostRequestAsync(T message, PostMethodType posMethod);
+        void PostRequestAsync(T message, PostMethodType postMethod);
     }
 }

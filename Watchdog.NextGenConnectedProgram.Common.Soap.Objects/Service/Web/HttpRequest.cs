@@ -14,17 +14,17 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
     {
         private readonly HttpService<TComponent> service;
 
-        public abstract TOutput PostRequest(TInput request, PostMethodType posMethod);
-        public abstract TOutput PostRequest(TInput request, WebContentType contentType, PostMethodType posMethod);
+        public abstract TOutput PostRequest(TInput request, PostMethodType postMethod);
+        public abstract TOutput PostRequest(TInput request, WebContentType contentType, PostMethodType postMethod);
         public abstract TOutput PostRequest(string relativeUrl, TInput request, WebContentType contentType,
-            IDictionary<string, object> additionalHeaderParameters, PostMethodType posMethod);
-        public abstract TOutput PostRequest(string relativeUrl, TInput request, WebContentType contentType, PostMethodType posMethod);
+            IDictionary<string, object> additionalHeaderParameters, PostMethodType postMethod);
+        public abstract TOutput PostRequest(string relativeUrl, TInput request, WebContentType contentType, PostMethodType postMethod);
         public abstract TOutput GetRequest(WebContentType contentType);
         public abstract TOutput GetRequest(string relativeUrl, WebContentType contentType);
         public abstract TOutput GetRequest(string relativeUrl, WebContentType contentType, IDictionary<string, object> additionalHeaderParameters);
 
-        public abstract void PostRequestAsync(TInput request, PostMethodType posMethod);
-        public abstract void PostRequestAsync(TInput request, WebContentType contentType, PostMethodType posMethod);
+        public abstract void PostRequestAsync(TInput request, PostMethodType postMethod);
+        public abstract void PostRequestAsync(TInput request, WebContentType contentType, PostMethodType postMethod);
 
         /// <summary>
         /// Captured once at construction from service.GetService(); it is not refreshed, so after
@@ -33,7 +33,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
         public TComponent Service { get; private set; }
         public int ResponseTimeOut { get; set; }
         public int RequestTimeOut { get; set; }
-        public int ResponseRetriveRetries { get; set; }
+        public int ResponseRetrieveRetries { get; set; }
         public int RequestSendRetries { get; set; }
         public bool IsProcessRequestCompleted { get; private set; }
 

@@ -29,7 +29,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
             this.encoding = encoding == null ? Encoding.ASCII : encoding;
         }
 
-        public override byte[] PostRequest(byte[] request, PostMethodType posMethod = PostMethodType.POST)
+        public override byte[] PostRequest(byte[] request, PostMethodType postMethod = PostMethodType.POST)
         {
 
             byte[] messageAsBytes = null;
@@ -51,7 +51,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
 
                     // The request bytes are decoded to a string and posted to the base address;
                     // the verb is the enum name, so e.g. PUT sends "PUT".
-                    var response = Service.UploadString(Service.BaseAddress, posMethod.ToString(), encoding.GetString(request));
+                    var response = Service.UploadString(Service.BaseAddress, postMethod.ToString(), encoding.GetString(request));
 
                     if (response != null)
                     {
@@ -67,7 +67,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
             return messageAsBytes;
         }
 
-        public override byte[] PostRequest(byte[] request, WebContentType contentType, PostMethodType posMethod = PostMethodType.POST)
+        public override byte[] PostRequest(byte[] request, WebContentType contentType, PostMethodType postMethod = PostMethodType.POST)
         {
 
             byte[] messageAsBytes = null;
@@ -83,7 +83,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
                 {
                     SetupContentType(contentType);
 
-                    var response = Service.UploadString(Service.BaseAddress, posMethod.ToString(), encoding.GetString(request));
+                    var response = Service.UploadString(Service.BaseAddress, postMethod.ToString(), encoding.GetString(request));
 
                     if (response != null)
                     {
@@ -97,7 +97,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
             return messageAsBytes;
         }
 
-        public override byte[] PostRequest(string relativeUrl, byte[] request, WebContentType contentType, PostMethodType posMethod = PostMethodType.POST)
+        public override byte[] PostRequest(string relativeUrl, byte[] request, WebContentType contentType, PostMethodType postMethod = PostMethodType.POST)
         {
 
             byte[] messageAsBytes = null;
@@ -120,7 +120,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
 
                     string response = null;
 
-                    response = Service.UploadString(new Uri(new Uri(Service.BaseAddress), relativeUrl).AbsoluteUri, posMethod.ToString(), encoding.GetString(request));
+                    response = Service.UploadString(new Uri(new Uri(Service.BaseAddress), relativeUrl).AbsoluteUri, postMethod.ToString(), encoding.GetString(request));
 
                     if (response != null)
                     {
@@ -134,7 +134,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
             return messageAsBytes;
         }
 
-        public override byte[] PostRequest(string relativeUrl, byte[] request, WebContentType contentType, IDictionary<string, object> additionalHeaderParameters, PostMethodType posMethod = PostMethodType.POST)
+        public override byte[] PostRequest(string relativeUrl, byte[] request, WebContentType contentType, IDictionary<string, object> additionalHeaderParameters, PostMethodType postMethod = PostMethodType.POST)
         {
 
             byte[] messageAsBytes = null;
@@ -157,7 +157,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
 
                     string response = null;
 
-                    response = Service.UploadString(new Uri(new Uri(this.Service.BaseAddress), relativeUrl).AbsoluteUri, posMethod.ToString(), encoding.GetString(request));
+                    response = Service.UploadString(new Uri(new Uri(this.Service.BaseAddress), relativeUrl).AbsoluteUri, postMethod.ToString(), encoding.GetString(request));
 
                     if (response != null)
                     {
@@ -175,7 +175,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
         /// Fire and forget: completion is reported only through the event, which carries null when
         /// the request failed.
         /// </summary>
-        public override void PostRequestAsync(byte[] request, PostMethodType posMethod = PostMethodType.POST)
+        public override void PostRequestAsync(byte[] request, PostMethodType postMethod = PostMethodType.POST)
         {
 
             if (request == null)
@@ -183,11 +183,11 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
                 throw new ArgumentNullException("request");
             }
 
-            Task.Factory.StartNew<byte[]>(() => PostRequest(request, posMethod))
+            Task.Factory.StartNew<byte[]>(() => PostRequest(request, postMethod))
                 .ContinueWith(t => RaiseProcessRequestCompleted(null), TaskContinuationOptions.OnlyOnFaulted);
         }
 
-        public override void PostRequestAsync(byte[] request, WebContentType contentType, PostMethodType posMethod = PostMethodType.POST)
+        public override void PostRequestAsync(byte[] request, WebContentType contentType, PostMethodType postMethod = PostMethodType.POST)
         {
 
             if (request == null)
@@ -196,7 +196,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
             }
 
             Task.Factory.StartNew<byte[]>(
-                () => PostRequest(request, contentType, posMethod))
+                () => PostRequest(request, contentType, postMethod))
                 .ContinueWith(t => RaiseProcessRequestCompleted(null), TaskContinuationOptions.OnlyOnFaulted);
         }
 

@@ -26,7 +26,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
                     this.client = client;
             }
 
-            public static WebClientService CreateService(Uri IPendPoint, string userName = null, string password = null, string WinFormsAuthenticationLoginPage = null)
+            public static WebClientService CreateService(Uri IPendPoint, string userName = null, string password = null, string formsAuthenticationLoginPage = null)
             {
                 WebClient service = null;
 
@@ -37,7 +37,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
 
                 // A login page means form sign-in, which needs the cookie-keeping client so the
                 // session survives later calls.
-                if (!string.IsNullOrEmpty(WinFormsAuthenticationLoginPage))
+                if (!string.IsNullOrEmpty(formsAuthenticationLoginPage))
                 {
                     service = new CookieWebClient();
                 }
@@ -54,12 +54,12 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service.Web
                 {
                     service.Credentials = new NetworkCredential(userName, password);
 
-                    if (!string.IsNullOrEmpty(WinFormsAuthenticationLoginPage))
+                    if (!string.IsNullOrEmpty(formsAuthenticationLoginPage))
                     {
                         var collection = new NameValueCollection() { { "username", userName }, { "password", password } };
                         // The login form is posted once here, before any request, with fields
                         // named username and password.
-                        service.UploadValues(new Uri(IPendPoint, WinFormsAuthenticationLoginPage), collection);
+                        service.UploadValues(new Uri(IPendPoint, formsAuthenticationLoginPage), collection);
                     }
                 }
                 else
