@@ -22,12 +22,9 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Extensions
 
             byte[] binData = Encoding.UTF8.GetBytes(response);
 
-            DataContractJsonSerializer des = new DataContractJsonSerializer(typeof(T));
-            // The result is discarded, so this line has no effect on what is returned.
-            Encoding.UTF8.GetString(binData, 0, response.Length);
-            var ret = (T)des.ReadObject(new MemoryStream(binData));
+            DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
 
-            return ret;
+            return (T)serializer.ReadObject(new MemoryStream(binData));
         }
 
         /// <summary>
@@ -38,9 +35,9 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Extensions
         {
             try
             {
-                var xmlSerializeObject = new XmlSerializer(objectToSerialize.GetType(), string.Empty);
+                var serializer = new XmlSerializer(objectToSerialize.GetType(), string.Empty);
 
-                if (xmlSerializeObject != null)
+                if (serializer != null)
                 {
                     using (MemoryStream memStream = new MemoryStream())
                     {
@@ -48,33 +45,33 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Extensions
                         {
                             // The flag goes into the writer's removeNamespaces parameter, so full
                             // end elements also strip namespaces on element names.
-                            XmlTextWriterFull XtwFull = new XmlTextWriterFull(memStream, new UTF8Encoding(false), writeFullEndElement);
+                            XmlTextWriterFull writer = new XmlTextWriterFull(memStream, new UTF8Encoding(false), writeFullEndElement);
 
                             if (!removeNamespaces)
                             {
-                                xmlSerializeObject.Serialize(XtwFull, objectToSerialize);
+                                serializer.Serialize(writer, objectToSerialize);
                             }
                             else
                             {
-                                XmlSerializerNamespaces _ns = new XmlSerializerNamespaces();
+                                XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces();
                                 // An empty prefix and namespace stop the default xsi and xsd
                                 // declarations on the root.
-                                _ns.Add("", "");
+                                namespaces.Add("", "");
 
-                                xmlSerializeObject.Serialize(XtwFull, objectToSerialize, _ns);
+                                serializer.Serialize(writer, objectToSerialize, namespaces);
                             }
                         }
                         else 
                         {
                             if (!removeNamespaces)
                             {
-                                xmlSerializeObject.Serialize(memStream, objectToSerialize);
+                                serializer.Serialize(memStream, objectToSerialize);
                             }
                             else
                             {
-                                XmlSerializerNamespaces _ns = new XmlSerializerNamespaces();
-                                _ns.Add("", "");
-                                xmlSerializeObject.Serialize(memStream, objectToSerialize, _ns);
+                                XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces();
+                                namespaces.Add("", "");
+                                serializer.Serialize(memStream, objectToSerialize, namespaces);
                             }
                         }
 
@@ -162,18 +159,16 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Extensions
                     
             }
 
-            var xdDoc = new XmlDocument();
+            var xmlDocument = new XmlDocument();
 
-            xdDoc.LoadXml(xmlData);
+            xmlDocument.LoadXml(xmlData);
 
             using (MemoryStream memStream = new MemoryStream(Encoding.UTF8.GetBytes(xmlData)))
             {
 
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
 
-                var obj = xmlSerializer.Deserialize(memStream) as T;
-               
-                return obj;
+                return xmlSerializer.Deserialize(memStream) as T;
             }
         }
     }
