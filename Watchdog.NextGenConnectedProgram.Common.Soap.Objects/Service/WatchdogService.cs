@@ -17,8 +17,8 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 {
     /// <summary>
     /// Client for one surveillance server at hostUrl. Every call below builds a path relative to
-    /// hostUrl and sends it with the stored user name and password; port and the per-call ip values
-    /// are never used when building the request.
+    /// hostUrl and sends it with the stored user name and password; port is never used when
+    /// building the request.
     /// </summary>
     public class WatchdogService : Service
     {
@@ -60,11 +60,10 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                 // reported as null rather than thrown.
                 try
                 {
-                    var st = new DataContractJsonSerializer(typeof(JsonReply));
+                    var serializer = new DataContractJsonSerializer(typeof(JsonReply));
                     using (var stream = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(json)))
                     {
-                        var data = st.ReadObject(stream) as JsonReply;
-                        return data;
+                        return serializer.ReadObject(stream) as JsonReply;
                     }
                 }
                 catch (Exception)
@@ -132,14 +131,12 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
         public ModuleInfo GetServerInfo()
         {
-            var ip = hostUrl.DnsSafeHost;
-
             // The query asks for json, which the body is parsed as below; if the text does not
             // parse, the method returns null.
-            string cameraList = string.Format("/api/moduleInformation?format=json");
+            string command = string.Format("/api/moduleInformation?format=json");
 
             var response = this.GetRequest(
-                new Uri(hostUrl, cameraList).AbsoluteUri, userName, password, "");
+                new Uri(hostUrl, command).AbsoluteUri, userName, password, "");
 
             if (!string.IsNullOrEmpty(response))
             {
@@ -159,8 +156,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// </summary>
         public override reply GetCameras()
         {
-            var ip = hostUrl.DnsSafeHost;
-
             string cameraList = string.Format("/ec2/getCamerasEx?format=xml");
 
             string response = this.GetRequest(
@@ -191,8 +186,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// </summary>
         public override bool Ping()
         {
-            var ip = hostUrl.DnsSafeHost;
-
             string pingCommand = string.Format("/api/pingSystem");
 
             var response = this.GetRequest(
@@ -212,8 +205,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// </summary>
         public override bool IsCameraRecording(string cameraID)
         {
-            var ip = hostUrl.DnsSafeHost;
-
             string statusCommand = string.Format("/ec2/getStatusList?id={0}", cameraID);
 
             var response = this.GetRequest(
@@ -233,8 +224,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// </summary>
         public override bool IsCameraOnline(string cameraID)
         {
-            var ip = hostUrl.DnsSafeHost;
-
             string statusCommand = string.Format("/ec2/getStatusList?id={0}", cameraID);
 
             var response = this.GetRequest(
@@ -269,7 +258,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             {
                 throw new ArgumentOutOfRangeException("durationSec");
             }
-            var ip = hostUrl.DnsSafeHost;
 
             // /hls/{f293c25e-6acd-e6d1-7d8c-e79f28f39e72}.hlv?pos=2020-03-10T18:39:09.180.000Z&duration=0.7
             string command = string.Format("/hls/{0}.{1}?pos={2}&duration={3}", cameraID, format, startTime, durationSec);
@@ -291,8 +279,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             {
                 throw new ArgumentNullException("cameraID");
             }
-
-            var ip = hostUrl.DnsSafeHost;
 
             string command = string.Format("/api/ptz?cameraId={0}&command=ContinuousMovePtzCommand&xSpeed=1&ySpeed=0&zSpeed=0", cameraID);
 
@@ -319,8 +305,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                 throw new ArgumentNullException("cameraID");
             }
 
-            var ip = hostUrl.DnsSafeHost;
-
             string command = string.Format("/api/ptz?cameraId={0}&command=ContinuousMovePtzCommand&xSpeed=0&ySpeed=0&zSpeed=0", cameraID);
 
             var response = this.GetRequest(
@@ -340,8 +324,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             {
                 throw new ArgumentNullException("cameraID");
             }
-
-            var ip = hostUrl.DnsSafeHost;
 
             string command = string.Format("/api/ptz?cameraId={0}&command=ContinuousMovePtzCommand&xSpeed=-1&ySpeed=0&zSpeed=0", cameraID);
 
@@ -364,8 +346,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                 throw new ArgumentNullException("cameraID");
             }
 
-            var ip = hostUrl.DnsSafeHost;
-
             string command = string.Format("/api/ptz?cameraId={0}&command=ContinuousMovePtzCommand&xSpeed=0&ySpeed=1&zSpeed=0", cameraID);
 
             var response = this.GetRequest(
@@ -386,8 +366,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                 throw new ArgumentNullException("cameraID");
             }
 
-            var ip = hostUrl.DnsSafeHost;
-
             string command = string.Format("/api/ptz?cameraId={0}&command=ContinuousMovePtzCommand&xSpeed=0&ySpeed=-1&zSpeed=0", cameraID);
 
             var response = this.GetRequest(
@@ -407,8 +385,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                 throw new ArgumentNullException("cameraID");
             }
 
-            var ip = hostUrl.DnsSafeHost;
-
             string command = string.Format("/api/ptz?cameraId={0}&command=ContinuousMovePtzCommand&xSpeed=0&ySpeed=0&zSpeed=1", cameraID);
 
             var response = this.GetRequest(
@@ -427,8 +403,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             {
                 throw new ArgumentNullException("cameraID");
             }
-
-            var ip = hostUrl.DnsSafeHost;
 
             string command = string.Format("/api/ptz?cameraId={0}&command=ContinuousMovePtzCommand&xSpeed=0&ySpeed=0&zSpeed=-1", cameraID);
 
@@ -453,8 +427,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             {
                 throw new ArgumentNullException("cameraID");
             }
-
-            var ip = hostUrl.DnsSafeHost;
 
             //api/ptz?cameraId=1a5fb290-79b9-4b5b-8c1c-6cc26f606ad6&command=GetPresetsPtzCommand
             string command = string.Format("/api/ptz?cameraId={0}&command=GetPresetsPtzCommand", cameraID);
@@ -485,8 +457,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             {
                 throw new ArgumentNullException("cameraID");
             }
-
-            var ip = hostUrl.DnsSafeHost;
 
             //api/ptz?cameraId=1a5fb290-79b9-4b5b-8c1c-6cc26f606ad6&command=ActivatePresetPtzCommand&presetId=1&speed=1
             string command = string.Format(
@@ -529,8 +499,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
             var startOfEpoch = new DateTime(1970, 1, 1);
             var timer = startDateTime - startOfEpoch;
 
-            var ip = hostUrl.DnsSafeHost;
-
             // The placeholders are out of order on purpose to match the argument list: {3} is
             // start, {4} duration, {5} description, {6} the timeout 0, {7} the tag. name and
             // description are URL-escaped, so '&' or '#' in them stays part of their value.
@@ -571,8 +539,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                 throw new ArgumentNullException("description");
             }
 
-            var ip = hostUrl.DnsSafeHost;
-
             //hostUrl/api/createEvent?source=mySource& caption=myCaption& description=myDescription& timestamp=2015-08-25T05%3A45%3A00.450& metadata={"cameraRefs":["{3439e417-a725-7904-4cca-e294b1cf2312} "]}
             string command = string.Format("/api/createEvent?timestamp={0}&source={1}&caption={2}&description={5}&metadata={{\"cameraRefs\":[\"{3}\",\"{4}\"]}}",
                 startTime.ToString("yyyy-MM-ddTHH:mm:ss.fff"), Uri.EscapeDataString(source ?? ""), Uri.EscapeDataString(caption), cameraID, cameraID, Uri.EscapeDataString(description));
@@ -599,9 +565,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// </summary>
         private string GetRequest(string url, string userName, string password, string param)
         {
-            var sourceURL = url;
-            var userAuth = userName;
-
             if (url == string.Empty)
             {
                 throw new ArgumentNullException("url");
@@ -609,17 +572,15 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
             try
             {
-                var mixed = userAuth + ":" + password;
-
-                LastRequest = sourceURL;
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sourceURL);
+                LastRequest = url;
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 request.Method = "GET";
                 // This sets Content-Type on a GET that has no body; the value lists response
                 // types.
                 request.ContentType = "text/html, application/xhtml+xml, image/jxr, */*";
                 // Credentials let HttpWebRequest answer the server's authentication challenge
                 // itself.
-                request.Credentials = new NetworkCredential(userAuth, password);
+                request.Credentials = new NetworkCredential(userName, password);
 
                 if (_timeout != -1)
                 {
@@ -630,8 +591,6 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                 // for 2xx replies. The response object itself is never disposed; only its stream
                 // is.
                 HttpWebResponse httpResponse = (HttpWebResponse)request.GetResponse();
-
-                var statusCode = httpResponse.StatusCode;
 
                 using (System.IO.Stream responseStream = httpResponse.GetResponseStream())
                 {
@@ -672,22 +631,16 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// </summary>
         private void GetRequestBytesFromFile(string fileName, string url, string userName, string password, string param)
         {
-            var sourceURL = url;
-            var userAuth = userName;
-
             if (url == string.Empty)
             {
                 throw new ArgumentNullException("url");
             }
-            var mixed = userAuth + ":" + password;
-
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sourceURL);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "GET";
             request.ContentType = "text/html;charset=gb2312";
-            request.Credentials = new NetworkCredential(userAuth, password);
+            request.Credentials = new NetworkCredential(userName, password);
 
             HttpWebResponse httpResponse = (HttpWebResponse)request.GetResponse();
-            var statusCode = httpResponse.StatusCode;
 
             using (System.IO.Stream responseStream = httpResponse.GetResponseStream())
             {
@@ -696,7 +649,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                     byte[] buffer = new byte[4096];
                     int bytesRead;
 
-                    while ((bytesRead = responseStream.Read(buffer, 0, 4096)) > 0)
+                    while ((bytesRead = responseStream.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         outFile.Write(buffer, 0, bytesRead);
                     }
@@ -714,21 +667,16 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// <returns></returns>
         private string PutRequest(string url, string userName, string password, string param, string commandType)
         {
-            var sourceURL = url;
-            var data = param;
-            var userAuth = userName;
-
             if (url == string.Empty)
             {
                 throw new ArgumentNullException("url");
             }
-            var mixed = userAuth;
 
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sourceURL);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = commandType;
             // ContentLength counts chars while the body is written as ASCII bytes; the two agree
             // only for ASCII text.
-            request.ContentLength = data.Length;
+            request.ContentLength = param.Length;
             request.ContentType = "gzip, deflate";
             request.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
 
@@ -739,7 +687,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
             if (strAuth != null)
             {
-                strHa1 = update_ha1(mixed, strRealm, password);
+                strHa1 = update_ha1(userName, strRealm, password);
                 strHa2 = update_ha2(strMethod, strUri);
                 strCnonce = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
                 // nc must rise on each request that reuses the same nonce and is sent as 8 hex
@@ -748,7 +696,7 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
                 intNc++;
                 strNc = intNc.ToString().PadLeft(8, '0');
                 strResponse = update_response(strHa1, strNonce, strNc, strCnonce, strHa2);
-                update_auth(mixed);
+                update_auth(userName);
                 request.Headers.Add(strAuth);
             }
             try
@@ -756,13 +704,12 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
                 if (param != string.Empty)
                 {
-                    byte[] MyData = Encoding.ASCII.GetBytes(data.ToString());
+                    byte[] MyData = Encoding.ASCII.GetBytes(param.ToString());
                     using (System.IO.Stream requestStream = request.GetRequestStream())
                         requestStream.Write(MyData, 0, MyData.Length);
                 }
 
                 response = (HttpWebResponse)request.GetResponse();
-                var statusCode = response.StatusCode;
 
                 StreamReader ResponseStream = new StreamReader(response.GetResponseStream(), Encoding.Default);
                 string result = ResponseStream.ReadToEnd();
@@ -773,19 +720,19 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
 
             }
-            catch (WebException www)
+            catch (WebException webException)
             {
                 // A 401 is detected from the exception message text rather than from the status
                 // code.
-                if (www.Message.Contains("401"))
+                if (webException.Message.Contains("401"))
                 {
-                    for (int i = 0; i < www.Response.Headers.Count; i++)
+                    for (int i = 0; i < webException.Response.Headers.Count; i++)
                     {
-                        if (www.Response.Headers.Keys[i].CompareTo("WWW-Authenticate") == 0)
-                            strHeaders += www.Response.Headers[i];
+                        if (webException.Response.Headers.Keys[i].CompareTo("WWW-Authenticate") == 0)
+                            strHeaders += webException.Response.Headers[i];
                     }
 
-                    www.Response.Close();
+                    webException.Response.Close();
 
                     string[] keyValues = strHeaders.Split(' ');
 
@@ -808,16 +755,16 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
                     intNc = 0;
 
-                    strHa1 = update_ha1(mixed, strRealm, password);
+                    strHa1 = update_ha1(userName, strRealm, password);
                     strHa2 = update_ha2(strMethod, strUri);
                     strCnonce = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
                     intNc++;
                     strNc = intNc.ToString().PadLeft(8, '0');
                     strResponse = update_response(strHa1, strNonce, strNc, strCnonce, strHa2);
-                    update_auth(mixed);
+                    update_auth(userName);
 
 
-                    return Put_Request(url, mixed, password, param, commandType);
+                    return Put_Request(url, userName, password, param, commandType);
 
                 }
                 else
@@ -839,49 +786,42 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// <returns>string</returns>
         private string Put_Request(string url, string userName, string password, string param, string commandType)
         {
-            var sourceURL = url;
-            var data = param;
-            var userAuth = userName;
-
             if (url == string.Empty)
             {
                 throw new ArgumentNullException("url");
             }
-            var mixed = userAuth;
 
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sourceURL);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = commandType;
-            request.Credentials = new NetworkCredential(userAuth, password);
-            request.ContentLength = data.Length;
+            request.Credentials = new NetworkCredential(userName, password);
+            request.ContentLength = param.Length;
 
             request.ContentType = "gzip, deflate";
             request.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
 
-            string method = commandType;
             string uri = request.Address.AbsolutePath + request.Address.Query;
 
             if (strAuth != null)
             {
-                strHa1 = update_ha1(mixed, strRealm, password);
-                strHa2 = update_ha2(method, uri);
+                strHa1 = update_ha1(userName, strRealm, password);
+                strHa2 = update_ha2(commandType, uri);
                 strCnonce = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
                 intNc++;
                 strNc = intNc.ToString().PadLeft(8, '0');
                 strResponse = update_response(strHa1, strNonce, strNc, strCnonce, strHa2);
-                update_auth(mixed);
+                update_auth(userName);
                 request.Headers.Add(strAuth);
             }
 
             if (param != string.Empty)
             {
-                byte[] MyData = Encoding.ASCII.GetBytes(data.ToString());
+                byte[] MyData = Encoding.ASCII.GetBytes(param.ToString());
 
                 using (System.IO.Stream requestStream = request.GetRequestStream())
                     requestStream.Write(MyData, 0, MyData.Length);
             }
 
             response = (HttpWebResponse)request.GetResponse();
-            var statusCode = response.StatusCode;
 
             StreamReader ResponseStream = new StreamReader(response.GetResponseStream(), Encoding.Default);
             string result = ResponseStream.ReadToEnd();
@@ -892,32 +832,31 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
         /// <summary>
         /// Reads the whole file into memory and PUTs it. With an empty fileName the body is null
-        /// and a zero-length PUT is sent. authorization is computed but not used.
+        /// and a zero-length PUT is sent.
         /// </summary>
         public string UploadFile(string url, string userName, string password, string fileName, int timeout = -1)
         {
-            string authorization = Convert.ToBase64String(Encoding.ASCII.GetBytes(userName + ":" + password));
-            byte[] contenet = null;
+            byte[] content = null;
             if (!string.IsNullOrEmpty(fileName))
             {
                 using (System.IO.FileStream fsSource = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
-                    contenet = new byte[fsSource.Length];
+                    content = new byte[fsSource.Length];
 
                     int numBytesToRead = (int)fsSource.Length;
-                    int n = fsSource.Read(contenet, 0, numBytesToRead);
+                    int n = fsSource.Read(content, 0, numBytesToRead);
 
                     // Once the first Read has filled the array, further reads return 0 at end of
                     // file. If a later read did return data, it would overwrite the start of the
                     // buffer, since the offset is always 0.
                     while (n > 0)
                     {
-                        n = fsSource.Read(contenet, 0, contenet.Length);
+                        n = fsSource.Read(content, 0, content.Length);
                     }
                 }
             }
 
-            return this.PutBinaryRequest(url, userName, password, contenet, "PUT", timeout);
+            return this.PutBinaryRequest(url, userName, password, content, "PUT", timeout);
         }
 
 
@@ -933,17 +872,12 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// <returns>string</returns>
         private string PutBinaryRequest(string url, string userName, string password, byte[] body, string commandType, int timeout = -1)
         {
-            var sourceURL = url;
-            var userAuth = userName;
-
             if (url == string.Empty)
             {
                 throw new ArgumentNullException("url");
             }
 
-            var mixed = userAuth;
-
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sourceURL);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = commandType;
             request.ContentLength = body != null ? body.Length : 0;
             request.ContentType = "application/binary";
@@ -962,13 +896,13 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
             if (strAuth != null)
             {
-                strHa1 = update_ha1(mixed, strRealm, password);
+                strHa1 = update_ha1(userName, strRealm, password);
                 strHa2 = update_ha2(strMethod, strUri);
                 strCnonce = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
                 intNc++;
                 strNc = intNc.ToString().PadLeft(8, '0');
                 strResponse = update_response(strHa1, strNonce, strNc, strCnonce, strHa2);
-                update_auth(mixed);
+                update_auth(userName);
                 request.Headers.Add(strAuth);
             }
             try
@@ -976,13 +910,11 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
                 if (body != null)
                 {
-                    byte[] myData = body;
                     using (System.IO.Stream requestStream = request.GetRequestStream())
-                        requestStream.Write(myData, 0, myData.Length);//PUT Data
+                        requestStream.Write(body, 0, body.Length);//PUT Data
                 }
 
                 response = (HttpWebResponse)request.GetResponse();
-                var statusCode = response.StatusCode;
 
                 StreamReader ResponseStream = new StreamReader(response.GetResponseStream(), Encoding.Default);
                 string result = ResponseStream.ReadToEnd();
@@ -991,19 +923,19 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
                 return result;
             }
-            catch (WebException www)
+            catch (WebException webException)
             {
-                if (www.Message.Contains("401"))
+                if (webException.Message.Contains("401"))
                 {
-                    for (int i = 0; i < www.Response.Headers.Count; i++)
+                    for (int i = 0; i < webException.Response.Headers.Count; i++)
                     {
-                        if (www.Response.Headers.Keys[i].CompareTo("WWW-Authenticate") == 0)
+                        if (webException.Response.Headers.Keys[i].CompareTo("WWW-Authenticate") == 0)
                         {
-                            strHeaders += www.Response.Headers[i];
+                            strHeaders += webException.Response.Headers[i];
                         }
                     }
 
-                    www.Response.Close();
+                    webException.Response.Close();
 
                     string[] keyValues = strHeaders.Split(' ');
 
@@ -1024,15 +956,15 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
                     intNc = 0;
 
-                    strHa1 = update_ha1(mixed, strRealm, password);
+                    strHa1 = update_ha1(userName, strRealm, password);
                     strHa2 = update_ha2(strMethod, strUri);
                     strCnonce = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
                     intNc++;
                     strNc = intNc.ToString().PadLeft(8, '0');
                     strResponse = update_response(strHa1, strNonce, strNc, strCnonce, strHa2);
-                    update_auth(mixed);
+                    update_auth(userName);
 
-                    return this.PutBinary_Request(url, mixed, password, body, commandType, timeout);
+                    return this.PutBinary_Request(url, userName, password, body, commandType, timeout);
                 }
                 else
                 {
@@ -1052,37 +984,31 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// <returns>string</returns>
         private string PutBinary_Request(string url, string userName, string password, byte[] body, string commandType, int timeout = -1)
         {
-            var sourceURL = url;
-            var userAuth = userName;
-
             if (url == string.Empty)
             {
                 throw new ArgumentNullException("url");
             }
 
-            var mixed = userAuth;
-
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sourceURL);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = commandType;
-            request.Credentials = new NetworkCredential(userAuth, password);
+            request.Credentials = new NetworkCredential(userName, password);
             request.ContentLength = body != null ? body.Length : 0;
             request.ContentType = "application/binary";
             request.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
 
             request.KeepAlive = true;
 
-            string method = commandType;
             string uri = request.Address.AbsolutePath + request.Address.Query;
 
             if (strAuth != null)
             {
-                strHa1 = update_ha1(mixed, strRealm, password);
-                strHa2 = update_ha2(method, uri);
+                strHa1 = update_ha1(userName, strRealm, password);
+                strHa2 = update_ha2(commandType, uri);
                 strCnonce = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
                 intNc++;
                 strNc = intNc.ToString().PadLeft(8, '0');
                 strResponse = update_response(strHa1, strNonce, strNc, strCnonce, strHa2);
-                update_auth(mixed);
+                update_auth(userName);
                 request.Headers.Add(strAuth);
             }
 
@@ -1093,13 +1019,11 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
 
             if (body != null)
             {
-                byte[] myData = body;
                 using (System.IO.Stream requestStream = request.GetRequestStream())
-                    requestStream.Write(myData, 0, myData.Length);//PUT Data
+                    requestStream.Write(body, 0, body.Length);//PUT Data
             }
 
             response = (HttpWebResponse)request.GetResponse();
-            var statusCode = response.StatusCode;
 
             StreamReader ResponseStream = new StreamReader(response.GetResponseStream(), Encoding.Default);
             string result = ResponseStream.ReadToEnd();
@@ -1112,14 +1036,14 @@ namespace Watchdog.NextGenConnectedProgram.Common.Soap.Objects.Service
         /// <summary>
         /// update_ha1
         /// </summary>
-        /// <param name="usename">usename</param>
+        /// <param name="userName">userName</param>
         /// <param name="realm">realm</param>
         /// <param name="pwd">pwd</param>
         /// <returns>string</returns>
-        private string update_ha1(string usename, string realm, string pwd)
+        private string update_ha1(string userName, string realm, string pwd)
         {
             MD5 md5 = new MD5CryptoServiceProvider();
-            string current = usename + ":" + realm + ":" + pwd;
+            string current = userName + ":" + realm + ":" + pwd;
             byte[] str = Encoding.Default.GetBytes(current);
             byte[] enstr1 = md5.ComputeHash(str);
             md5.Clear();
