@@ -11,8 +11,8 @@ namespace Watchdog.NextGenConnectedProgram.ServerComponent.Host
             // service control manager.
             if (Environment.UserInteractive)
             {
-                Service m_Service = new Service();
-                m_Service.RunAsConsole(args);
+                Service service = new Service();
+                service.RunAsConsole(args);
             }
             else
             {
