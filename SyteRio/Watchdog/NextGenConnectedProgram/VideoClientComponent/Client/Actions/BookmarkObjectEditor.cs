@@ -59,16 +59,16 @@ namespace Watchdog.NextGenConnectedProgram.VideoClientComponent.Client.Actions
         /// <summary>
         /// Constructor
         /// </summary>
-        public BookmarkObjectEditor( string Name, SoftwareHouse.CrossFire.Common.Core.ObjectKey objectKey, string cameraName, SoftwareHouse.CrossFire.Common.Core.ObjectKey camreObjectKey)
+        public BookmarkObjectEditor( string serverName, SoftwareHouse.CrossFire.Common.Core.ObjectKey objectKey, string cameraName, SoftwareHouse.CrossFire.Common.Core.ObjectKey cameraObjectKey)
         {
             InitializeComponent();
 
             this.WatchdogServerSelection.Value = new SoftwareHouse.CrossFire.Common.Core.ObjectKey(typeof(Watchdog.NextGenConnectedProgram.Common.Objects.VideoServerObject), 0);
             this.WatchdogCameraSelection.Value = new SoftwareHouse.CrossFire.Common.Core.ObjectKey(typeof(Watchdog.NextGenConnectedProgram.Common.Objects.VideoCameraObject), 0);
-            this.VideoServerName = Name;
+            this.VideoServerName = serverName;
             this.VideoServerObjectKey = objectKey;
             this.VideoCameraName = cameraName;
-            this.VideoCameraObjectKey = camreObjectKey;
+            this.VideoCameraObjectKey = cameraObjectKey;
 
             this.WatchdogServerSelection.Text = this.VideoServerName;
             this.WatchdogCameraSelection.Text = this.VideoCameraName;
@@ -86,17 +86,17 @@ namespace Watchdog.NextGenConnectedProgram.VideoClientComponent.Client.Actions
 
         }
         
-        private void WatchdogSelection_OnValueChanged_1()
+        private void WatchdogServerSelection_OnValueChanged()
         {
             this.WatchdogCameraSelection.Visible = true;
             this.label2.Visible = true;
 
             this.VideoServerObjectKey = this.WatchdogServerSelection.Value as SoftwareHouse.CrossFire.Common.Core.ObjectKey;
-            var ds = SoftwareHouse.CrossFire.Common.ClientInterfaceLayer.ClientServerConnection.Instance.FindObject(this.VideoServerObjectKey) as VideoServerObject;
-            if (ds != null)
+            var server = SoftwareHouse.CrossFire.Common.ClientInterfaceLayer.ClientServerConnection.Instance.FindObject(this.VideoServerObjectKey) as VideoServerObject;
+            if (server != null)
             {
-                this.WatchdogServerSelection.Text = ds.Name;
-                this.VideoServerName = ds.Name;
+                this.WatchdogServerSelection.Text = server.Name;
+                this.VideoServerName = server.Name;
                 this.WatchdogCameraSelection.Value = new SoftwareHouse.CrossFire.Common.Core.ObjectKey(typeof(Watchdog.NextGenConnectedProgram.Common.Objects.VideoCameraObject), 0);
                 // The camera chosen on the earlier server no longer applies.
                 this.VideoCameraObjectKey = (SoftwareHouse.CrossFire.Common.Core.ObjectKey)this.WatchdogCameraSelection.Value;
@@ -108,10 +108,10 @@ namespace Watchdog.NextGenConnectedProgram.VideoClientComponent.Client.Actions
         private void WatchdogCameraSelection_OnValueChanged()
         {
             this.VideoCameraObjectKey = (SoftwareHouse.CrossFire.Common.Core.ObjectKey)this.WatchdogCameraSelection.Value;
-            var ds = SoftwareHouse.CrossFire.Common.ClientInterfaceLayer.ClientServerConnection.Instance.FindObject(this.VideoCameraObjectKey) as VideoCameraObject;
-            if (ds != null)
+            var camera = SoftwareHouse.CrossFire.Common.ClientInterfaceLayer.ClientServerConnection.Instance.FindObject(this.VideoCameraObjectKey) as VideoCameraObject;
+            if (camera != null)
             {
-                this.VideoCameraName = ds.Name;
+                this.VideoCameraName = camera.Name;
                 this.WatchdogCameraSelection.Text = this.VideoCameraName;
             }
         }
@@ -162,7 +162,7 @@ namespace Watchdog.NextGenConnectedProgram.VideoClientComponent.Client.Actions
             this.WatchdogServerSelection.StaticDisplayList = null;
             this.WatchdogServerSelection.TabIndex = 2;
             this.WatchdogServerSelection.ValidPropertyList = new string[0];
-            this.WatchdogServerSelection.OnValueChanged += new SoftwareHouse.CrossFire.Client.ClientComponentsFramework.ControlLibrary.SelectionControl.ValueChangedDelegate(this.WatchdogSelection_OnValueChanged_1);
+            this.WatchdogServerSelection.OnValueChanged += new SoftwareHouse.CrossFire.Client.ClientComponentsFramework.ControlLibrary.SelectionControl.ValueChangedDelegate(this.WatchdogServerSelection_OnValueChanged);
             // 
             // label2
             // 
