@@ -80,18 +80,18 @@ namespace SyteRio
             if (server != null)
             {
                 // The server's port, address and credentials all go into the stream URL below.
-                port = ((VideoServer)server).RemotePort;
-                videoServerIP = ((VideoServer)server).IPAddress;
-                userName = ((VideoServer)server).UserID;
-                password = ((VideoServer)server).DecodedPassword;
+                port = server.RemotePort;
+                videoServerIP = server.IPAddress;
+                userName = server.UserID;
+                password = server.DecodedPassword;
 
                 try
                 {
                     // Finds the camera by its number on this server, so the number and the server
                     // id must both match.
-                    WatchdogVideoCameraObjectEx WVCamera = WatchdogVideoCameraObjectEx.FindObjectByAddress(data.Number, ((VideoServer)server).ObjectID);
+                    WatchdogVideoCameraObjectEx watchdogCamera = WatchdogVideoCameraObjectEx.FindObjectByAddress(data.Number, server.ObjectID);
 
-                    if (WVCamera != null)
+                    if (watchdogCamera != null)
                     {
                         try
                         {
@@ -101,7 +101,7 @@ namespace SyteRio
                             // passed to StartPlay along with the URL.
                             streamPlayerControl1.StartPlay(new Uri(String.Format("rtsp://{0}:{1}@{2}:{3}/{4}", System.Web.HttpUtility.UrlEncode(userName),
                                                    System.Web.HttpUtility.UrlEncode(password), videoServerIP, port,
-                                                   WVCamera.ExternalObjectID.Replace("{", string.Empty).Replace("}", string.Empty))), 20000);
+                                                   watchdogCamera.ExternalObjectID.Replace("{", string.Empty).Replace("}", string.Empty))), 20000);
                         }
                         catch (Exception ex)
                         {

@@ -31,8 +31,7 @@ namespace SyteRio
             {
                 // A new editor is built on every get, so each edit session gets its own control
                 // and none is shared.
-                VideoServerObjectEditor v = new VideoServerObjectEditor();
-                return v;
+                return new VideoServerObjectEditor();
             }
         }
 
