@@ -8,7 +8,7 @@ namespace SyteRio
         private System.Windows.Forms.Panel panel1;
         private Renvenor.UI.Controls.WinForms.StreamPlayerControl.StreamPlayerControl streamPlayerControl1;
         private System.Windows.Forms.Timer timer1;
-        private System.Windows.Forms.Label VideoStatusLbln;
+        private System.Windows.Forms.Label VideoStatusLbl;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Label VideoModeLbl;
         private System.Windows.Forms.Label label3;
@@ -22,7 +22,7 @@ namespace SyteRio
             this.streamPlayerControl1 = new Renvenor.UI.Controls.WinForms.StreamPlayerControl.StreamPlayerControl(false);
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.label1 = new System.Windows.Forms.Label();
-            this.VideoStatusLbln = new System.Windows.Forms.Label();
+            this.VideoStatusLbl = new System.Windows.Forms.Label();
             this.VideoModeLbl = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
             this.recordedPanel.SuspendLayout();
@@ -44,7 +44,7 @@ namespace SyteRio
             // 
             this.recordedVideoGroupBox.Controls.Add(this.VideoModeLbl);
             this.recordedVideoGroupBox.Controls.Add(this.label3);
-            this.recordedVideoGroupBox.Controls.Add(this.VideoStatusLbln);
+            this.recordedVideoGroupBox.Controls.Add(this.VideoStatusLbl);
             this.recordedVideoGroupBox.Controls.Add(this.label1);
             this.recordedVideoGroupBox.Controls.Add(this.exportBtn);
             this.recordedVideoGroupBox.Size = new System.Drawing.Size(741, 150);
@@ -59,7 +59,7 @@ namespace SyteRio
             this.recordedVideoGroupBox.Controls.SetChildIndex(this.timeRange, 0);
             this.recordedVideoGroupBox.Controls.SetChildIndex(this.exportBtn, 0);
             this.recordedVideoGroupBox.Controls.SetChildIndex(this.label1, 0);
-            this.recordedVideoGroupBox.Controls.SetChildIndex(this.VideoStatusLbln, 0);
+            this.recordedVideoGroupBox.Controls.SetChildIndex(this.VideoStatusLbl, 0);
             this.recordedVideoGroupBox.Controls.SetChildIndex(this.label3, 0);
             this.recordedVideoGroupBox.Controls.SetChildIndex(this.VideoModeLbl, 0);
             // 
@@ -106,14 +106,14 @@ namespace SyteRio
             this.label1.TabIndex = 33;
             this.label1.Text = "Video Status:";
             // 
-            // VideoStatusLbln
+            // VideoStatusLbl
             // 
-            this.VideoStatusLbln.AutoSize = true;
-            this.VideoStatusLbln.Location = new System.Drawing.Point(376, 118);
-            this.VideoStatusLbln.Name = "VideoStatusLbln";
-            this.VideoStatusLbln.Size = new System.Drawing.Size(35, 13);
-            this.VideoStatusLbln.TabIndex = 34;
-            this.VideoStatusLbln.Text = "label2";
+            this.VideoStatusLbl.AutoSize = true;
+            this.VideoStatusLbl.Location = new System.Drawing.Point(376, 118);
+            this.VideoStatusLbl.Name = "VideoStatusLbl";
+            this.VideoStatusLbl.Size = new System.Drawing.Size(35, 13);
+            this.VideoStatusLbl.TabIndex = 34;
+            this.VideoStatusLbl.Text = "label2";
             // 
             // VideoModeLbl
             // 

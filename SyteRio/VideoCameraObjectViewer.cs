@@ -51,7 +51,7 @@ namespace SyteRio
         {
             InitializeComponent();
             VideoModeLbl.Text = "Unknown";
-            VideoStatusLbln.Text = "Unknown";
+            VideoStatusLbl.Text = "Unknown";
             ccureDatabaseContext = DatabaseContext.Create();
             Load += VideoCameraObjectViewer_Load;
             ResetTrackBarSettings();
@@ -75,7 +75,7 @@ namespace SyteRio
         {
             MessageBox.Show(e.Error, "DW Spectrum", MessageBoxButtons.OK, MessageBoxIcon.Error);
             ErrorLogger.WriteToDefaultLog(e.Error, System.Diagnostics.EventLogEntryType.Error);
-            VideoStatusLbln.Text = "Failed";
+            VideoStatusLbl.Text = "Failed";
         }
 
         protected override void Connect()
@@ -95,19 +95,19 @@ namespace SyteRio
                 protocol = vmsObject.IsSecureConnection ? "https" : "http";
                 try
                 {
-                    var findObject = WatchdogVideoCameraObjectEx.FindObjectByAddress(camera.Number, vmsObject.ObjectID);
+                    var watchdogCamera = WatchdogVideoCameraObjectEx.FindObjectByAddress(camera.Number, vmsObject.ObjectID);
                     // If no matching camera object is found, no stream starts, but base.Connect
                     // still runs.
-                    if (findObject != null)
+                    if (watchdogCamera != null)
                     {
                         // Braces are stripped from the external ID so it forms a plain path
                         // segment of the stream URL.
-                        externalCameraID = findObject.ExternalObjectID.Replace("{", string.Empty).Replace("}", string.Empty);
+                        externalCameraID = watchdogCamera.ExternalObjectID.Replace("{", string.Empty).Replace("}", string.Empty);
                         
                         // Credentials are URL-encoded so characters such as ':' or '@' cannot
                         // break the user-info part of the RTSP address.
                         baseVideoUri = new Uri($"rtsp://{HttpUtility.UrlEncode(userName)}:{HttpUtility.UrlEncode(password)}@{videoServerIP}:{port}/{externalCameraID}");
-                        VideoStatusLbln.Text = "Connecting";
+                        VideoStatusLbl.Text = "Connecting";
                         streamPlayerControl1.StartPlay(baseVideoUri, 20000);
                         isLive = true;
                         VideoModeLbl.Text = "Live";
@@ -285,14 +285,14 @@ namespace SyteRio
                     {
                         // Recomputes the track range and duration from the whole retrieved period,
                         // not from the seek start passed in.
-                        SetRetrivedVideDefaults(this.startDateTime, this.endDateTime);
+                        SetRetrievedVideoDefaults(this.startDateTime, this.endDateTime);
                     }
                     do
                     {
                     }
                     while (!isStopped);
 
-                    VideoStatusLbln.Text = "Connecting";
+                    VideoStatusLbl.Text = "Connecting";
                     VideoModeLbl.Text = isLive ? "Live" : "Playback";
                     streamPlayerControl1.StartPlay(baseVideoUri, 20000);
                 }
@@ -614,13 +614,13 @@ namespace SyteRio
         private string GetPositionFromUrl()
         {
             var uri = new Uri(baseVideoUri.AbsoluteUri);
-            var q = uri.Query.Split('?').FirstOrDefault(s => s.Contains("pos="));
-            var end = q.IndexOf("&");
+            var position = uri.Query.Split('?').FirstOrDefault(s => s.Contains("pos="));
+            var end = position.IndexOf("&");
             if (end > 0)
             {
-                q = q.Substring(0, end);
+                position = position.Substring(0, end);
             }
-            return q.Split('=')[1];
+            return position.Split('=')[1];
         }
 
         private async void exportBtn_Click(object sender, EventArgs e)
@@ -668,9 +668,8 @@ namespace SyteRio
             }
         }
 
-        private void SetRetrivedVideDefaults(DateTime startDateTime, DateTime endDateTime)
+        private void SetRetrievedVideoDefaults(DateTime startDateTime, DateTime endDateTime)
         {
-            int rateValue = GetRateValueByIndex(rateDropDown);
             recordedVideoTotalTime.Text = (endDateTime - startDateTime).ToString(@"hh\:mm\:ss");
             recordedVideoTrack.SmallChange = 1;
             recordedVideoTrack.TickFrequency = 1;
@@ -723,7 +722,7 @@ namespace SyteRio
             isStopped = false;
             IsConnecting = false;
             ToggleButtons(isStopped);
-            VideoStatusLbln.Text = "Playing";
+            VideoStatusLbl.Text = "Playing";
             timer1.Enabled = true;
         }
 
@@ -740,7 +739,7 @@ namespace SyteRio
             timer1.Enabled = false;
             isStopped = true;
             ToggleButtons(isStopped);
-            VideoStatusLbln.Text = "Stopped";
+            VideoStatusLbl.Text = "Stopped";
         }
 
         private void timer1_Tick(object sender, EventArgs e)

@@ -91,7 +91,7 @@ namespace Watchdog.Tests
             {
                 var viewer = new VideoCameraObjectViewer { DataObject = Camera(ClosedPort()) };
                 Ui.Show(viewer);
-                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Failed"));
+                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbl") == "Failed"));
                 Assert.Single(dialogs.Texts);
             });
         }
@@ -134,7 +134,7 @@ namespace Watchdog.Tests
                 Assert.True(Ui.Field<Button>(viewer, "exportBtn").Enabled);
 
                 Verb(viewer, "Live");
-                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Playing"));
+                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbl") == "Playing"));
                 Assert.Equal("Live", Text(viewer, "VideoModeLbl"));
                 Assert.Equal(LiveUrl, Address(viewer).OriginalString);
                 ComboBox rate = Ui.Field<ComboBox>(viewer, "rateDropDown");
@@ -162,7 +162,7 @@ namespace Watchdog.Tests
             {
                 VideoCameraObjectViewer viewer = Retrieve(View(), 1.5);
                 Assert.Equal(1, Ui.Field<TrackBar>(viewer, "recordedVideoTrack").Maximum);
-                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Stopped", 5000));
+                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbl") == "Stopped", 5000));
             });
         }
 
@@ -178,16 +178,16 @@ namespace Watchdog.Tests
                 Assert.False(player.IsPlaying);
                 Assert.Equal("pauseBtn=False playBtn=True stopBtn=True", Buttons(viewer));
                 Click(viewer, "playBtn");
-                Assert.True(player.IsPlaying && Text(viewer, "VideoStatusLbln") == "Playing");
+                Assert.True(player.IsPlaying && Text(viewer, "VideoStatusLbl") == "Playing");
 
                 Ui.Field<TrackBar>(viewer, "recordedVideoTrack").Value = 20;
                 Click(viewer, "stopBtn");
-                Assert.Equal("Stopped", Text(viewer, "VideoStatusLbln"));
+                Assert.Equal("Stopped", Text(viewer, "VideoStatusLbl"));
                 Assert.Equal("pauseBtn=False playBtn=True stopBtn=False", Buttons(viewer));
                 Assert.Equal(0, Ui.Field<TrackBar>(viewer, "recordedVideoTrack").Value);
                 Click(viewer, "playBtn");
-                Assert.Equal("Connecting", Text(viewer, "VideoStatusLbln"));
-                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Playing"));
+                Assert.Equal("Connecting", Text(viewer, "VideoStatusLbl"));
+                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbl") == "Playing"));
                 Assert.Equal(playing.OriginalString, Address(viewer).OriginalString);
             });
         }
@@ -202,14 +202,14 @@ namespace Watchdog.Tests
                 track.Value = 30;
                 Ui.Raise(track, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
                 Assert.Equal(LiveUrl + "?pos=2024-01-02T03:04:35.000&speed=1", Address(viewer).OriginalString);
-                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Playing"));
+                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbl") == "Playing"));
 
                 ComboBox rate = Ui.Field<ComboBox>(viewer, "rateDropDown");
                 rate.SelectedIndex = 3;
                 track.Value = 40;
                 Ui.Raise(rate, "OnSelectionChangeCommitted", EventArgs.Empty);
                 Assert.Equal(LiveUrl + "?pos=2024-01-02T03:04:45.000&speed=4", Address(viewer).OriginalString);
-                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Playing"));
+                Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbl") == "Playing"));
                 Ui.Pump(300);
                 Assert.InRange(track.Value, 40, 48);
             });
@@ -261,7 +261,7 @@ namespace Watchdog.Tests
             var viewer = (VideoCameraObjectViewer)new VideoCameraClientComponent().ClientComponentViewUI;
             viewer.DataObject = Camera(vms.Port);
             Ui.Show(viewer);
-            Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Playing"));
+            Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbl") == "Playing"));
             return viewer;
         }
 
@@ -274,7 +274,7 @@ namespace Watchdog.Tests
             Ui.Field<DateTimePicker>(viewer, "fromPicker").Value = From;
             Ui.Field<DateTimePicker>(viewer, "toPicker").Value = From.AddSeconds(seconds);
             Ui.Field<Panel>(viewer, "timeRange").Controls.OfType<Button>().Single().PerformClick();
-            Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbln") == "Playing"));
+            Assert.True(Ui.Until(() => Text(viewer, "VideoStatusLbl") == "Playing"));
             return viewer;
         }
 
