@@ -70,10 +70,8 @@ namespace SyteRio
             string UserName = _server.UserID;
             string UnitPassword = _server.DecodedPassword;
             int unitPort = _server.RemotePort;
-            int livePort = _server.LivePort;
             isSecureConnection = _server.IsSecureConnection;
-            bool isSecure = _server.IsSecureConnection;
-            string protocol = isSecure ? "https" : "http";
+            string protocol = isSecureConnection ? "https" : "http";
             try
             {
                 this.Cursor = Cursors.WaitCursor;
@@ -190,9 +188,7 @@ namespace SyteRio
             string UserName = server.UserID;
             string UnitPassword = server.DecodedPassword;
             int unitPort = server.RemotePort;
-            int livePort = server.LivePort;
-            bool isSecure = server.IsSecureConnection;
-            string protocol = isSecure ? "https" : "http";
+            string protocol = server.IsSecureConnection ? "https" : "http";
             _thisServerOnly = server.ServerCamerasOnly;
             // Reset so a server id from an earlier import cannot leak into this one.
             _parentId = "";
@@ -228,13 +224,13 @@ namespace SyteRio
                             {
                                 // External ids of cameras already linked to this server, so they
                                 // are not offered again.
-                                var getCam = ClientServerConnection.Instance.FindCollection(typeof(WatchdogVideoCameraObjectEx), "ParentID = ?", server.ObjectID) as DataServiceCollection;
+                                var linkedCameras = ClientServerConnection.Instance.FindCollection(typeof(WatchdogVideoCameraObjectEx), "ParentID = ?", server.ObjectID) as DataServiceCollection;
                                 cameraGuids = new List<string>();
-                                if (getCam != null)
+                                if (linkedCameras != null)
                                 {
-                                    foreach (var cm in getCam)
+                                    foreach (var linkedCamera in linkedCameras)
                                     {
-                                        WatchdogVideoCameraObjectEx watchdogVideoCamera = cm as WatchdogVideoCameraObjectEx;
+                                        WatchdogVideoCameraObjectEx watchdogVideoCamera = linkedCamera as WatchdogVideoCameraObjectEx;
                                         cameraGuids.Add(watchdogVideoCamera.ExternalObjectID);
                                     }
                                 }
@@ -345,11 +341,6 @@ namespace SyteRio
             {
                 if (videoServer.Enabled)
                 {
-                    string UnitIP = videoServer.IPAddress;
-                    string UserName = videoServer.UserID;
-                    string UnitPassword = videoServer.DecodedPassword;
-                    int unitPort = videoServer.RemotePort;
-                    int livePort = videoServer.LivePort;
                     // Relies on the result cached by the last IsUnitPresent. When that result is
                     // false, no message is shown.
                     if (_isUnitPresentResult)
